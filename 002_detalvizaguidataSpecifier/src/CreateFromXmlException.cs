@@ -1,0 +1,13 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace de.talviza.gui.dataSpecifier
+{
+    [ComVisible(false)]
+    public class CreateFromXmlException: ApplicationException 
+    {
+        public CreateFromXmlException():base()
+        {
+        }
+    }
+}
