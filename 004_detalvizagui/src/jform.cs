@@ -173,7 +173,7 @@ namespace de.talviza.gui
             this.lockGroup=pdMeta.PDClass.newLockGroup();
 
     		//	Editiersperre setzen
-    	    if(this.pdMeta.PDClass.createLock(this.realObject,LockMode.Write,this.lockGroup,this.realObject.ClientInfo))
+    	    if(this.pdMeta.PDClass.createLock(this.realObject,LockMode.LockAll,this.lockGroup,this.realObject.ClientInfo))
     	    {
         		//	Transaktionsobjekt holen
         	    this.transObject=this.pdMeta.PDClass.newTransaction(this.realObject,this.lockGroup,this.realObject.ClientInfo);

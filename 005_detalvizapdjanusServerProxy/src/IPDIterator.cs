@@ -10,5 +10,7 @@ namespace de.talviza.pd.janusServerProxy {
 		IPDObject last();
 		IPDObject prev();
 		IPDObject peek();
+		bool hasNext();
+		bool hasPrev();
 	}
 }
