@@ -17,6 +17,8 @@ using log4net.Config;
 
 namespace de.talviza.gui.dataGrid
 {
+	using SortDirection = JanusGridColumnStyle.SortDirection;
+
 	/// <summary>
 	///  Zusammenfassende Beschreibung für UserControl1.
 	/// </summary>

@@ -141,10 +141,8 @@ namespace de.talviza.gui.dataGrid
                 this.columnIndex, (uint)this.rowNumber, out oid);
             if (text != "")
             {
-                // The reference is built with text first and oid second, the reverse of the order
-                // used for the list items above, so the Contains lookup depends on how
-                // JanusObjectReference compares.
-                JanusObjectReference o = new JanusObjectReference(text, oid);
+                // References to the same object are equal, so Contains finds the list item above.
+                JanusObjectReference o = new JanusObjectReference(oid, text);
                 if (this.comboBox.Items.Contains(o))
                     this.comboBox.SelectedItem = o;
             }
