@@ -24,7 +24,7 @@ namespace de.talviza.pd.janusServerProxy {
 		}
 
 		private void Dispose(bool disposing) {
-			while( Marshal.ReleaseComObject(pIClientInfo) > 0);
+			if(pIClientInfo!=null && Marshal.IsComObject(pIClientInfo)) while( Marshal.ReleaseComObject(pIClientInfo) > 0);
 
 			disposed = true;
 		}

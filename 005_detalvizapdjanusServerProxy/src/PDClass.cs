@@ -30,7 +30,7 @@ namespace de.talviza.pd.janusServerProxy {
 		}
 
 		private void Dispose(bool disposing) {
-			while( Marshal.ReleaseComObject(pPDClass) > 0);
+			if(pPDClass!=null && Marshal.IsComObject(pPDClass)) while( Marshal.ReleaseComObject(pPDClass) > 0);
 
 			disposed = true;
 		}

@@ -23,7 +23,7 @@ namespace de.talviza.pd.janusServerProxy {
 
 		private void Dispose(bool disposing)
 		{
-			while( Marshal.ReleaseComObject(pPDIterator) > 0);
+			if(pPDIterator!=null && Marshal.IsComObject(pPDIterator)) while( Marshal.ReleaseComObject(pPDIterator) > 0);
 			disposed = true;
 		}
 

@@ -48,7 +48,7 @@ namespace de.talviza.pd.janusServerProxy {
 			if (disposing)
 				pdClass.Dispose();
 			
-			while( Marshal.ReleaseComObject(pdIMeta) > 0);
+			if(pdIMeta!=null && Marshal.IsComObject(pdIMeta)) while( Marshal.ReleaseComObject(pdIMeta) > 0);
 
 			disposed = true;
 		}

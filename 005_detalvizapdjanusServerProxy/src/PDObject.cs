@@ -23,7 +23,7 @@ namespace de.talviza.pd.janusServerProxy {
 
 		protected virtual void Dispose(bool disposing)
 		{
-			while( Marshal.ReleaseComObject(pPDObject) > 0);
+			if(pPDObject!=null && Marshal.IsComObject(pPDObject)) while( Marshal.ReleaseComObject(pPDObject) > 0);
 			disposed = true;
 			pPDObject = null;
 		}

@@ -119,7 +119,7 @@ namespace de.talviza.gui.control
 			}
 
 			// sicherstellen, dass die referenzierte Default-Scripting-Site freigegeben wird
-			if (dotNetControlEventHandler != null)
+			if (dotNetControlEventHandler != null && System.Runtime.InteropServices.Marshal.IsComObject (dotNetControlEventHandler))
 			{
 				while (System.Runtime.InteropServices.Marshal.ReleaseComObject (dotNetControlEventHandler) > 0)
 					;

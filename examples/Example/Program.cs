@@ -1,0 +1,43 @@
+using System;
+using System.Threading;
+using AppServer;
+using de.talviza.pd.janusServerProxy;
+
+namespace Example
+{
+	/// <summary>Plays the host of each library, one subcommand per part.</summary>
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			string command = args.Length > 0 ? args[0] : "";
+			ClientInfoImpl client;
+			Server server = Model.Create(out client);
+			switch (command) {
+				case "server":
+					JanusServerProxy proxy = ProxyHost.StartServer(server);
+					ManualResetEvent stopped = new ManualResetEvent(false);
+					Console.CancelKeyPress += (s, e) => { e.Cancel = true; stopped.Set(); };
+					new Thread(() => { if (Console.ReadLine() != null) stopped.Set(); }) { IsBackground = true }.Start();
+					Console.WriteLine("server: JanusServerProxy runs; objects 1:1, 1:2 (Person), 2:3 (Company); Enter or Ctrl+C stops it");
+					stopped.WaitOne();
+					proxy.stop();
+					Console.WriteLine("server: stopped");
+					return 0;
+				case "client":
+					ProxyHost.RunClient(Arg(args, 1, "1:1"), Arg(args, 2, "age"), Arg(args, 3, "42"));
+					return 0;
+				case "operations":
+					ProxyHost.RunOperations(server, server.getPDClass().ptr(Arg(args, 1, "1:1"), client));
+					return 0;
+			}
+			Console.WriteLine("usage: Example server | client [oid attribute value] | operations [oid]");
+			return 2;
+		}
+
+		private static string Arg(string[] args, int i, string fallback)
+		{
+			return args.Length > i ? args[i] : fallback;
+		}
+	}
+}
