@@ -424,7 +424,7 @@ namespace de.talviza.gui
             try
             {
                 //	Das Assembly, in dem die EventHandler-Instanz enthalten ist, laden
-                System.Reflection.Assembly a=Assembly.LoadFrom(applicationDir+"\\"+sAssemblyPath);
+                System.Reflection.Assembly a=Assembly.LoadFrom(Path.Combine(applicationDir,sAssemblyPath));
 
                 //	Eine Instanz der EventHandler-Klasse erzeugen.
                 this.eventHandlerInstance=a.CreateInstance(sEventHandlerClass);

@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using System.Windows.Forms;
 using AppServer;
 using de.talviza.pd.janusServerProxy;
 
@@ -30,8 +31,14 @@ namespace Example
 				case "operations":
 					ProxyHost.RunOperations(server, server.getPDClass().ptr(Arg(args, 1, "1:1"), client));
 					return 0;
+				case "form":
+					FormHost.RunForm(server, client, Arg(args, 2, "person-form.xml"), Arg(args, 1, "1:1"));
+					return 0;
+				case "designer":
+					Application.Run(FormHost.CreateDesigner());
+					return 0;
 			}
-			Console.WriteLine("usage: Example server | client [oid attribute value] | operations [oid]");
+			Console.WriteLine("usage: Example server | client [oid attribute value] | operations [oid] | form [oid [file]] | designer");
 			return 2;
 		}
 

@@ -73,6 +73,8 @@ namespace AppServer
 		internal int nextOid = 1, nextLockGroup = 1;
 		private readonly PDClassImpl pdClass;
 
+		public int LockCount { get { return locks.Count; } }
+
 		public Server()
 		{
 			pdClass = new PDClassImpl(this);
