@@ -75,7 +75,7 @@ namespace Example
 			};
 			Frame.OnResized += (s, e) => { c.Bounds = e.Bounds; Console.WriteLine("OnResized " + e.Bounds); };
 			Frame.OnDragDropStart += (s, e) => Console.WriteLine("OnDragDropStart " + e.Bounds);
-			Frame.OnDragged += (s, e) => e.Effects = DragDropEffects.Move;
+			Frame.OnDragged += (s, e) => e.Effects = System.Windows.Forms.DragDropEffects.Move;
 			Frame.OnDropped += (s, e) => { Console.WriteLine("OnDropped " + e.Bounds); Frame.resize(e.Bounds); };
 			Invalidate();
 		}

@@ -34,11 +34,14 @@ namespace Example
 				case "form":
 					FormHost.RunForm(server, client, Arg(args, 2, "person-form.xml"), Arg(args, 1, "1:1"));
 					return 0;
+				case "control":
+					ControlHost.Run(server, client);
+					return 0;
 				case "designer":
 					Application.Run(FormHost.CreateDesigner());
 					return 0;
 			}
-			Console.WriteLine("usage: Example server | client [oid attribute value] | operations [oid] | form [oid [file]] | designer");
+			Console.WriteLine("usage: Example server | client [oid attribute value] | operations [oid] | form [oid [file]] | designer | control");
 			return 2;
 		}
 

@@ -405,7 +405,7 @@ namespace de.talviza.gui.control {
 
 							// handleMappingObjectConnected auf control-objekt aufrufen
 							RootControl.handleMappingObjectConnected(
-								this, obj as IMappingObject, parentObject as IMappingObject, collectionObj as IList);
+								this, obj as IMappingObject, (parentObject != null ? parentObject : (object) control) as IMappingObject, collectionObj as IList);
 						}
 
 						// Recursion and child mappings run after the object has been attached to
@@ -1257,9 +1257,8 @@ namespace de.talviza.gui.control {
 								int val = (int) lastPropertyInfo.GetValue(lastObj, null);
 								attrValue = val == Int32.MinValue ? "" : val.ToString();
 							} else if (lastPropertyInfo.PropertyType == typeof(bool)) {
-								// bool.ToString() gives "True" or "False", but setPropertyValue
-								// matches only lowercase "true" and "false".
-								attrValue = lastPropertyInfo.GetValue(lastObj, null).ToString();
+								// Lowercase, the form that setPropertyValue reads back.
+								attrValue = (bool) lastPropertyInfo.GetValue(lastObj, null) ? "true" : "false";
 							} else if (lastPropertyInfo.PropertyType == typeof(Date)) {
 								Date val = (Date) lastPropertyInfo.GetValue(lastObj, null);
 								attrValue = val.Valid ? val.ToString() : "";

@@ -14,7 +14,7 @@ namespace de.talviza.gui.control {
     /// <summary>
     /// This class implements a userControl providing mapping of janus-objects
     /// to windows-controls. it takes an xml-configuration-file as input,
-    /// which has to comply to the dtd 'dotNetControlMapping.dtd'.
+    /// which has to comply to the dtd 'dotNetControlAttributeMapping.dtd'.
     /// </summary>
     public class JanusDotNetControl : System.Windows.Forms.UserControl, IMappingObject, IAttributeMapping {
         private JanusDotNetControlContainer dotNetControlContainer;
@@ -86,6 +86,8 @@ namespace de.talviza.gui.control {
             // 1. process: load attribute-mapping-xml-file
             XmlDocument xmldoc = new XmlDocument();
             XmlTextReader xtr = new XmlTextReader(applicationPath + "/dotNetControlAttributeMapping.xml");
+            // The DTD beside the mapping file is read through this resolver; Mono sets none by default.
+            xtr.XmlResolver = new XmlUrlResolver();
             XmlValidatingReader validatingReader = new XmlValidatingReader(xtr);
             // Validation problems are only shown in a message box and do not stop the load. Only a
             // malformed document raises XmlException.
