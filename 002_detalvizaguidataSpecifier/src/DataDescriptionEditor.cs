@@ -658,7 +658,7 @@ namespace de.talviza.gui.dataSpecifier
 			// DataDescriptionEditor
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
-			this.CancelButton = this.btnOk;
+			this.CancelButton = this.btnCancel;
 			this.ClientSize = new System.Drawing.Size(648, 317);
 			this.Controls.Add(this.buttonSaveDescAs);
 			this.Controls.Add(this.btnCancel);
@@ -2130,6 +2130,9 @@ namespace de.talviza.gui.dataSpecifier
 			reader.XmlResolver = null;
 			XmlValidatingReader validatingReader = new XmlValidatingReader(reader);
 			validatingReader.XmlResolver = null;
+			// The DTD that the export names (xmlInterface.dtd) is not fetched, so it is not
+			// validated against either.
+			validatingReader.ValidationType = ValidationType.None;
 			try
 			{
 				document.Load(validatingReader);

@@ -43,6 +43,8 @@ namespace de.talviza.gui.dataSpecifier
             this.descriptionObjectsToCreate = descriptionObjectsToCreate;
             this.descriptionObjectIds = descriptionObjectIds;
             this.language = lang;
+            this.descriptionXml = null;
+            this.objectSpecs.Length = 0;
 
             // The dialog runs on its own STA thread because Windows Forms needs STA and a COM
             // caller may be on an MTA thread. Join makes the call block until the dialog closes.
@@ -56,8 +58,6 @@ namespace de.talviza.gui.dataSpecifier
             if (this.descriptionXml != null)
             {
                 descriptionXml = this.descriptionXml;
-                // objectSpecs is an instance field and is never cleared, so a second show on the
-                // same instance appends to the earlier result.
                 objectSpecs = this.objectSpecs.ToString();
                 return true;
             }

@@ -37,11 +37,15 @@ namespace Example
 				case "control":
 					ControlHost.Run(server, client);
 					return 0;
+				case "spec":
+					SpecHost.Run(Arg(args, 1, "de") == "uk" ? de.talviza.gui.dataSpecifier.Language.uk : de.talviza.gui.dataSpecifier.Language.de,
+						args.Length > 2 ? System.IO.Path.GetFullPath(args[2]) : null);
+					return 0;
 				case "designer":
 					Application.Run(FormHost.CreateDesigner());
 					return 0;
 			}
-			Console.WriteLine("usage: Example server | client [oid attribute value] | operations [oid] | form [oid [file]] | designer | control");
+			Console.WriteLine("usage: Example server | client [oid attribute value] | operations [oid] | form [oid [file]] | designer | control | spec [de|uk [descriptionFile]]");
 			return 2;
 		}
 
