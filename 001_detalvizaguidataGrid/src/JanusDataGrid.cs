@@ -79,7 +79,7 @@ namespace de.talviza.gui.dataGrid {
 			{
 				VertScrollBar.Value = row;
 				if (janusGrid.DataTable.Rows.Count > 0)
-					NavigateTo(0, null);
+					GridVScrolled(VertScrollBar, new ScrollEventArgs(ScrollEventType.ThumbPosition, row));
 			}
 		}
 

@@ -83,6 +83,9 @@ namespace de.talviza.gui.dataGrid
 			this.dataGrid.DoubleClick += new System.EventHandler(this.eventHandler.handleGridDoubleClick);
 			this.dataGrid.CurrentCellChanged += new System.EventHandler(this.eventHandler.handleCurrentCellChanged);
 			this.dataGrid.BackgroundColor = SystemColors.Window;
+			// Sorting goes through the handler (see handleDataGridMouseDown); Mono asks the grid's
+			// own switch, not the table style's.
+			this.dataGrid.AllowSorting = false;
 		}
 
 		#endregion
@@ -325,9 +328,11 @@ namespace de.talviza.gui.dataGrid
 				eventHandler.handleDataColumnChanged);
 
 			for(int colCount = janusGridInfo.getColumnCount(), colIndex = 0; colIndex < colCount; colIndex++) {
-				DataGridColumnStyle column = 
-					dataGrid.TableStyles[0].GridColumnStyles[colIndex];
 				IJanusGridColumnInfo columnInfo = janusGridInfo.getColumnInfo(colIndex);
+				// Looked up by name: a KeyedObjectReference column has no style, so the style
+				// indices differ from the column indices after it.
+				DataGridColumnStyle column = 
+					dataGrid.TableStyles[0].GridColumnStyles[columnInfo.getColumnName()];
 				// This flag comes from isColumnOverwriteable, not from isColumnReadonly.
 				// Overwriteable columns get Data objects that carry the column, the row and an
 				// Unknown overwrite status, while all other columns get plain text Data.

@@ -252,8 +252,7 @@ namespace de.talviza.gui.dataGrid {
                 }
                 else {
                     // Without a CurrencyData cell value, the override state is asked for directly.
-                    // rowNumber still holds the previously edited row at this point, not rowNum.
-                    overwritten = janusGrid.JanusGridEventHandler.isAttributeOverwritten(columnIndex, (uint)rowNumber);
+                    overwritten = janusGrid.JanusGridEventHandler.isAttributeOverwritten(columnIndex, (uint)rowNum);
                 }
                 // With override support the cell is editable exactly when it is overridden,
                 // whatever the grid passed in.

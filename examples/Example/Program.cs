@@ -41,11 +41,14 @@ namespace Example
 					SpecHost.Run(Arg(args, 1, "de") == "uk" ? de.talviza.gui.dataSpecifier.Language.uk : de.talviza.gui.dataSpecifier.Language.de,
 						args.Length > 2 ? System.IO.Path.GetFullPath(args[2]) : null);
 					return 0;
+				case "grid":
+					Application.Run(new GridHost(int.Parse(Arg(args, 1, "30"))).CreateForm());
+					return 0;
 				case "designer":
 					Application.Run(FormHost.CreateDesigner());
 					return 0;
 			}
-			Console.WriteLine("usage: Example server | client [oid attribute value] | operations [oid] | form [oid [file]] | designer | control | spec [de|uk [descriptionFile]]");
+			Console.WriteLine("usage: Example server | client [oid attribute value] | operations [oid] | form [oid [file]] | designer | control | spec [de|uk [descriptionFile]] | grid [rows]");
 			return 2;
 		}
 
