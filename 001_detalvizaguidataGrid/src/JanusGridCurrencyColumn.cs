@@ -168,6 +168,9 @@ namespace de.talviza.gui.dataGrid {
             listBox = new ComboBox();
             listBox.Visible = false;
             listBox.DropDownStyle = ComboBoxStyle.DropDownList;
+            // Its own binding context fills the list from CurrencyListDatas before the box has a
+            // parent; Mono fills a DataSource list only through one.
+            listBox.BindingContext = new BindingContext();
             listBox.SelectedIndexChanged += new EventHandler(handleListBoxSelectionChanged);
 
             textBox2 = new DataGridTextBox();

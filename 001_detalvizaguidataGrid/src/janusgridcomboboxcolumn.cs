@@ -63,6 +63,9 @@ namespace de.talviza.gui.dataGrid
             isEditing = false;
             ColumnComboBox = new ComboBox();
             ColumnComboBox.Visible = false;
+            // Its own binding context fills the list from setDataSource before the box has a
+            // parent; Mono fills a DataSource list only through one.
+            ColumnComboBox.BindingContext = new BindingContext();
             // Only an editable column lets the user type text that is not in the list.
             ColumnComboBox.DropDownStyle = (editable ? ComboBoxStyle.DropDown : ComboBoxStyle.DropDownList);
             ColumnComboBox.Leave += new EventHandler(leaveComboBox); ;
