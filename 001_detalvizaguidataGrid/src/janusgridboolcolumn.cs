@@ -152,7 +152,7 @@ namespace de.talviza.gui.dataGrid
         protected override void SetColumnValueAtRow(CurrencyManager source, int row, object value)
         {
             log.Debug("L1: JanusGridBoolColumn.SetColumnValueAtRow(" + source.ToString() + ", " + row.ToString() + ", " +
-                      value.ToString() + ")");
+                      value + ")");
             // An unchanged value is not written back, so re-clicking the same state does not mark
             // the row as changed.
             object oldValue = this.GetColumnValueAtRow(source, row);

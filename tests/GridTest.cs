@@ -1,0 +1,142 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using de.talviza.gui.dataGrid;
+using Example;
+using Xunit;
+
+namespace Tests
+{
+	// G1, G2, G3: JanusGrid on the example host's table, as the host joins them.
+	public class GridTest : IDisposable
+	{
+		private readonly GridHost host;
+		private readonly Form form;
+		private readonly JanusDataGrid dataGrid;
+
+		public GridTest()
+		{
+			host = new GridHost(300);
+			form = host.CreateForm();
+			form.Show();
+			Application.DoEvents();
+			dataGrid = (JanusDataGrid)host.Grid.Controls[0];
+		}
+
+		public void Dispose()
+		{
+			form.Dispose();
+		}
+
+		private static string CaptureConsole(Action action)
+		{
+			TextWriter old = Console.Out;
+			StringWriter output = new StringWriter();
+			Console.SetOut(output);
+			try { action(); } finally { Console.SetOut(old); }
+			return output.ToString();
+		}
+
+		private string Cell(int row, string column)
+		{
+			return Convert.ToString(host.Grid.DataTable.Rows[row][column]);
+		}
+
+		private void ClickHeader(int styleIndex)
+		{
+			Rectangle cell = dataGrid.GetCellBounds(0, styleIndex);
+			host.Grid.JanusGridEventHandler.handleDataGridMouseDown(dataGrid, new MouseEventArgs(MouseButtons.Left, 1, cell.X + 5, cell.Y - 5, 0));
+		}
+
+		[Fact]
+		public void RowsOfEveryColumnTypeComeFromTheHostOnDemand()
+		{
+			GridHost.Row first = host.Table[0];
+			Assert.Equal(true, host.Grid.DataTable.Rows[0]["active"]);
+			Assert.Equal("0", Cell(0, "qty"));
+			Assert.Equal(first.Values[2], Cell(0, "name"));
+			Assert.Equal("0", Cell(0, "weight"));
+			Assert.Equal(new DateTime(2024, 1, 1), host.Grid.DataTable.Rows[0]["due"]);
+			Assert.Equal(new DateTime(1, 1, 1, 8, 0, 0), host.Grid.DataTable.Rows[0]["start"]);
+			Assert.Equal(new DateTime(2024, 3, 1, 12, 0, 0), host.Grid.DataTable.Rows[0]["changed"]);
+			JanusGridCurrencyColumn.CurrencyData price = (JanusGridCurrencyColumn.CurrencyData)host.Grid.DataTable.Rows[0]["price"];
+			Assert.Equal("0", price.CurrencyValue);
+			Assert.Equal("EUR", price.CurrencyName);
+			Assert.Equal("new", Cell(0, "status"));
+			Assert.Equal("red", Cell(0, "tag"));
+			Assert.Equal("Anna", Cell(0, "owner"));
+			Assert.Equal("Sales", Cell(0, "group"));
+
+			// Row 250 lies beyond the filled window until the grid shows it.
+			Assert.Equal("", Cell(250, "name"));
+			string output = CaptureConsole(() => host.Grid.selectRow(250));
+			Assert.Contains("handleGridComponentNeedsData", output);
+			Assert.Equal(host.Table[250].Values[2], Cell(250, "name"));
+		}
+
+		[Fact]
+		public void EditReachesTheHostAndMarksTheRow()
+		{
+			string weight = Cell(2, "weight");
+			host.Grid.JanusGridEventHandler.handleDataColumnEditingStart(2);
+			host.Grid.DataTable.Rows[2]["weight"] = new JanusGridTextBoxColumn.Data("-1");
+			Assert.Equal("-1", host.Pending[2].Values[3]);
+			Assert.Contains(2, host.Grid.InvalidRowsIds.ToArray());
+			dataGrid.adaptSelectionBackColor(2);
+			Assert.Equal(Color.Red, dataGrid.TableStyles[0].SelectionBackColor);
+			Assert.False(host.Grid.getJanusGridActionEnabled(JanusGridActionId.IdActionApply));
+			int invalidRow;
+			Assert.False(host.Grid.applyGridData(out invalidRow));
+			Assert.Equal(2, invalidRow);
+
+			// Abort through the context menu restores the row.
+			host.Grid.JanusGridEventHandler.handleContextMenuAbort(null, EventArgs.Empty);
+			Assert.Equal(weight, Cell(2, "weight"));
+			Assert.Empty(host.Grid.InvalidRowsIds);
+
+			host.Grid.JanusGridEventHandler.handleDataColumnEditingStart(2);
+			host.Grid.DataTable.Rows[2]["weight"] = new JanusGridTextBoxColumn.Data("2.5");
+			dataGrid.adaptSelectionBackColor(2);
+			Assert.Equal(Color.Yellow, dataGrid.TableStyles[0].SelectionBackColor);
+			Assert.True(host.Grid.getJanusGridActionEnabled(JanusGridActionId.IdActionApply));
+			host.Grid.JanusGridEventHandler.handleContextMenuApply(null, EventArgs.Empty);
+			Assert.Equal("2.5", host.Table[2].Values[3]);
+			Assert.Empty(host.Pending);
+		}
+
+		[Fact]
+		public void RowStatusSetByTheHostColoursTheRow()
+		{
+			host.Grid.setGridDataRowStatus(5, DataRowStatus.Changed);
+			Assert.Equal(Color.Yellow, dataGrid.TableStyles[0].SelectionBackColor);
+			host.Grid.setGridDataRowStatus(5, DataRowStatus.Invalid);
+			Assert.Equal(Color.Red, dataGrid.TableStyles[0].SelectionBackColor);
+			int invalidRow;
+			Assert.True(host.Grid.applyGridData(out invalidRow));
+			host.Grid.setGridDataRowStatus(5, DataRowStatus.InvalidValues);
+			Assert.False(host.Grid.applyGridData(out invalidRow));
+			Assert.Equal(5, invalidRow);
+		}
+
+		[Fact]
+		public void HeaderClickSortsThroughTheHostAndSelectionIsReported()
+		{
+			ClickHeader(2);
+			Assert.Equal("-name", host.SortExpression);
+			Assert.Equal("Item Z77", host.Table[0].Values[2]);
+			Assert.Equal("Item Z77", Cell(0, "name"));
+			ClickHeader(2);
+			Assert.Equal("", host.SortExpression);
+			ClickHeader(10);
+			Assert.Equal("Ref_owner", host.SortExpression);
+			Assert.Contains("handleInvalidSortColumn changed", CaptureConsole(() => ClickHeader(6)));
+
+			host.Grid.selectRow(5);
+			Assert.Equal(5, host.SelectedRow);
+			Assert.Equal(5, host.Grid.getSelectedRow());
+			string output = CaptureConsole(() => host.handleDataRowDoubleClicked(5));
+			Assert.Contains("row 5: | " + Cell(5, "active") + " | " + Cell(5, "qty") + " | " + Cell(5, "name"), output);
+		}
+	}
+}
