@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 using de.talviza.gui.dataGrid;
 using Example;
@@ -27,15 +26,6 @@ namespace Tests
 		public void Dispose()
 		{
 			form.Dispose();
-		}
-
-		private static string CaptureConsole(Action action)
-		{
-			TextWriter old = Console.Out;
-			StringWriter output = new StringWriter();
-			Console.SetOut(output);
-			try { action(); } finally { Console.SetOut(old); }
-			return output.ToString();
 		}
 
 		private string Cell(int row, string column)
@@ -70,7 +60,7 @@ namespace Tests
 
 			// Row 250 lies beyond the filled window until the grid shows it.
 			Assert.Equal("", Cell(250, "name"));
-			string output = CaptureConsole(() => host.Grid.selectRow(250));
+			string output = ConsoleOutput.Of(() => host.Grid.selectRow(250));
 			Assert.Contains("handleGridComponentNeedsData", output);
 			Assert.Equal(host.Table[250].Values[2], Cell(250, "name"));
 		}
@@ -130,12 +120,12 @@ namespace Tests
 			Assert.Equal("", host.SortExpression);
 			ClickHeader(10);
 			Assert.Equal("Ref_owner", host.SortExpression);
-			Assert.Contains("handleInvalidSortColumn changed", CaptureConsole(() => ClickHeader(6)));
+			Assert.Contains("handleInvalidSortColumn changed", ConsoleOutput.Of(() => ClickHeader(6)));
 
 			host.Grid.selectRow(5);
 			Assert.Equal(5, host.SelectedRow);
 			Assert.Equal(5, host.Grid.getSelectedRow());
-			string output = CaptureConsole(() => host.handleDataRowDoubleClicked(5));
+			string output = ConsoleOutput.Of(() => host.handleDataRowDoubleClicked(5));
 			Assert.Contains("row 5: | " + Cell(5, "active") + " | " + Cell(5, "qty") + " | " + Cell(5, "name"), output);
 		}
 	}
