@@ -24,20 +24,15 @@ namespace Tests
 			anna = server.getPDClass().ptr("1:1", client);
 		}
 
-		private static IEnumerable<Control> All(Control c)
-		{
-			return c.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(All(child)));
-		}
-
 		private static TextBox Field(Form form, string text)
 		{
-			return All(form).OfType<TextBox>().First(t => t.Text == text);
+			return Helpers.All(form).OfType<TextBox>().First(t => t.Text == text);
 		}
 
 		private static void Click(Form form, string buttonText)
 		{
 			// Clicked after the timer tick returns, so the timer goes on ticking in a message box's loop.
-			Button button = All(form).OfType<Button>().First(b => b.Text == buttonText);
+			Button button = Helpers.All(form).OfType<Button>().First(b => b.Text == buttonText);
 			form.BeginInvoke((Action)button.PerformClick);
 		}
 
@@ -79,7 +74,7 @@ namespace Tests
 		{
 			ShowForm(form => {
 				Assert.Equal("41", Field(form, "41").Text);
-				Assert.Contains("new", All(form).OfType<ComboBox>().Single().Items.Cast<string>());
+				Assert.Contains("new", Helpers.All(form).OfType<ComboBox>().Single().Items.Cast<string>());
 				Field(form, "41").Text = "50";
 				Click(form, "OK");
 			});

@@ -60,7 +60,7 @@ namespace Tests
 
 			// Row 250 lies beyond the filled window until the grid shows it.
 			Assert.Equal("", Cell(250, "name"));
-			string output = ConsoleOutput.Of(() => host.Grid.selectRow(250));
+			string output = Helpers.ConsoleOutput(() => host.Grid.selectRow(250));
 			Assert.Contains("handleGridComponentNeedsData", output);
 			Assert.Equal(host.Table[250].Values[2], Cell(250, "name"));
 		}
@@ -120,12 +120,12 @@ namespace Tests
 			Assert.Equal("", host.SortExpression);
 			ClickHeader(10);
 			Assert.Equal("Ref_owner", host.SortExpression);
-			Assert.Contains("handleInvalidSortColumn changed", ConsoleOutput.Of(() => ClickHeader(6)));
+			Assert.Contains("handleInvalidSortColumn changed", Helpers.ConsoleOutput(() => ClickHeader(6)));
 
 			host.Grid.selectRow(5);
 			Assert.Equal(5, host.SelectedRow);
 			Assert.Equal(5, host.Grid.getSelectedRow());
-			string output = ConsoleOutput.Of(() => host.handleDataRowDoubleClicked(5));
+			string output = Helpers.ConsoleOutput(() => host.handleDataRowDoubleClicked(5));
 			Assert.Contains("row 5: | " + Cell(5, "active") + " | " + Cell(5, "qty") + " | " + Cell(5, "name"), output);
 		}
 	}

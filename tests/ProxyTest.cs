@@ -7,19 +7,6 @@ using Xunit;
 
 namespace Tests
 {
-	internal static class ConsoleOutput
-	{
-		/// <summary>What the action writes to the console.</summary>
-		public static string Of(Action action)
-		{
-			TextWriter old = Console.Out;
-			StringWriter output = new StringWriter();
-			Console.SetOut(output);
-			try { action(); } finally { Console.SetOut(old); }
-			return output.ToString();
-		}
-	}
-
 	// P1, P2, P3: the server proxy on the stand-in server, as the example host joins them.
 	public class ProxyTest
 	{
@@ -36,7 +23,7 @@ namespace Tests
 		{
 			JanusServerProxy proxy = ProxyHost.StartServer(server);
 			try {
-				string output = ConsoleOutput.Of(() => ProxyHost.RunClient("1:2", "name", "Benjamin"));
+				string output = Helpers.ConsoleOutput(() => ProxyHost.RunClient("1:2", "name", "Benjamin"));
 				Assert.Contains("name = Ben\n", output.Replace("\r", ""));
 				Assert.Contains("after setAttribute: name = Benjamin", output);
 				Assert.Contains("unregisterClient", output);

@@ -18,14 +18,9 @@ namespace Tests
 		private static readonly string ModelXml = File.ReadAllText(Path.Combine(ControlHost.ApplicationPath, "model.xml"));
 		private Exception failure;
 
-		private static IEnumerable<Control> All(Control c)
-		{
-			return c.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(All(child)));
-		}
-
 		private static T Find<T>(Form form, string name) where T : Control
 		{
-			return (T)All(form).First(c => c.Name == name);
+			return (T)Helpers.All(form).First(c => c.Name == name);
 		}
 
 		private static TreeNode ModelNode(Form form, string className)
