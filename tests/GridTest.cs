@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using de.talviza.gui.dataGrid;
 using Example;
@@ -93,6 +94,39 @@ namespace Tests
 			host.Grid.JanusGridEventHandler.handleContextMenuApply(null, EventArgs.Empty);
 			Assert.Equal("2.5", host.Table[2].Values[3]);
 			Assert.Empty(host.Pending);
+		}
+
+		private void EditCell(int row, int styleIndex)
+		{
+			dataGrid.CurrentCell = new DataGridCell(row, styleIndex);
+			Application.DoEvents();
+		}
+
+		private void ClickOverwriteToggle()
+		{
+			Helpers.All(dataGrid).OfType<de.talviza.gui.controls.FlatButton>().Single(b => b.Visible).PerformClick();
+		}
+
+		[Fact]
+		public void OverwriteToggleWritesTheStatusBack()
+		{
+			// Switched off, an overwritten quantity and price go back as not set.
+			int row = host.Table.FindIndex(r => r.Overwritten[1] && r.Overwritten[7]);
+			EditCell(row, 1);
+			ClickOverwriteToggle();
+			EditCell(row, 7);
+			Assert.Null(host.Pending[row].Values[1]);
+			ClickOverwriteToggle();
+			EditCell(row, 2);
+			Assert.Equal("", ((string[])host.Pending[row].Values[7])[0]);
+
+			// Switched on, the typed quantity goes to the host.
+			row = host.Table.FindIndex(r => !r.Overwritten[1]);
+			EditCell(row, 1);
+			ClickOverwriteToggle();
+			((DataGridTextBoxColumn)dataGrid.TableStyles[0].GridColumnStyles[1]).TextBox.Text = "55";
+			EditCell(row, 2);
+			Assert.Equal(55, host.Pending[row].Values[1]);
 		}
 
 		[Fact]

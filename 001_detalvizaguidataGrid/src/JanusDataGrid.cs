@@ -100,6 +100,21 @@ namespace de.talviza.gui.dataGrid {
 			return obj == VertScrollBar;
 		}
 
+		// Mono's DataGrid flags a running edit here; .NET's DataGrid has no such field.
+		private static readonly FieldInfo monoIsEditing = typeof(DataGrid).GetField("is_editing", BindingFlags.Instance | BindingFlags.NonPublic);
+
+		/// <summary>
+		/// Selects the row of an edit that is starting. Mono's Select ends the current edit first,
+		/// which clears its editing flag, so Mono would start the edit anew on each later click or
+		/// key; the flag is set again here.
+		/// </summary>
+		public static void selectEditedRow(DataGrid dataGrid, int rowIndex)
+		{
+			dataGrid.Select(rowIndex);
+			if (monoIsEditing != null)
+				monoIsEditing.SetValue(dataGrid, true);
+		}
+
 		/// <summary>
 		/// Adapts the selection back color of the current row.
 		/// </summary>
@@ -130,6 +145,17 @@ namespace de.talviza.gui.dataGrid {
 			// MouseDown to subscribers such as eventHandler; Ctrl+Shift still passes through.
 			if (ModifierKeys != Keys.Control)
 				base.OnMouseDown(e);
+		}
+
+		/// <summary>
+		/// Mono raises Enter on the grid when the focus moves between its own editing controls, and
+		/// its DataGrid then starts the running edit anew, which drops what was typed or toggled.
+		/// .NET raises no Enter there, so it is passed on only while no edit runs.
+		/// </summary>
+		protected override void OnEnter(EventArgs e)
+		{
+			if (monoIsEditing == null || !(bool)monoIsEditing.GetValue(this))
+				base.OnEnter(e);
 		}
 
 		protected override void OnPaint(PaintEventArgs evtArgs)

@@ -200,7 +200,7 @@ namespace de.talviza.gui.dataGrid {
 
         /// <summary>
         /// After a currency change, the row is recomputed. The amount box is then refilled from the
-        /// row, because the amount may have been converted.
+        /// row, because the amount may have been converted, unless an amount was typed into it.
         /// </summary>
         private void handleListBoxSelectionChanged(object sender, EventArgs e) {
             log.Debug("L1: JanusGridCurrencyColumn.handleListBoxSelectionChanged(" + sender.ToString() + ", " + e.ToString() + ")");
@@ -217,7 +217,8 @@ namespace de.talviza.gui.dataGrid {
                 }
 
                 CurrencyData transferData = GetColumnValueAtRow(this.currencyManager, this.rowNumber) as CurrencyData;
-                this.textBox2.Text = transferData.CurrencyValue.ToString();
+                if (this.textBox2.Text == currencyData.CurrencyValue)
+                    this.textBox2.Text = transferData.CurrencyValue.ToString();
             }
         }
 
@@ -369,7 +370,7 @@ namespace de.talviza.gui.dataGrid {
                 // Nothing changed, including the override state, so the cell is not written.
                 if (overwriteableReadonly && currencyData.CurrencyValue == textBox2.Text && currencyData.CurrencyName == newlySelected.Name && overwritten == currencyData.Overwritten) return true;
                 // Without override support, only the amount and currency are compared.
-                if (currencyData.CurrencyValue == textBox2.Text && currencyData.CurrencyName == newlySelected.Name) return true;
+                if (!overwriteableReadonly && currencyData.CurrencyValue == textBox2.Text && currencyData.CurrencyName == newlySelected.Name) return true;
             }
             else if (val is System.DBNull && textBox2.Text == "") return true;
 

@@ -219,13 +219,12 @@ namespace de.talviza.gui.dataGrid
                 if (colData != null)
                 {
                     // With an unchanged text and unchanged overwrite status nothing is written
-                    // back; when only the status changed, the text check below still returns
-                    // early.
+                    // back; a changed status alone is written back.
                     if (this.overwriteableReadonly &&
                         colData.Text == this.TextBox.Text &&
                         this.overwritten == colData.Overwritten) return true;
 
-                    if (colData.Text == this.TextBox.Text) return true;
+                    if (!this.overwriteableReadonly && colData.Text == this.TextBox.Text) return true;
                 }
                 else if (colValue is DBNull && this.TextBox.Text == "") return true;
 

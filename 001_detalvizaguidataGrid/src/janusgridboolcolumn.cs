@@ -116,7 +116,7 @@ namespace de.talviza.gui.dataGrid
             // or drawn.
             if (janusGrid.JanusGridEventHandler.handleDataColumnEditingStart(rowNum))
             {
-                this.DataGridTableStyle.DataGrid.Select(rowNum);
+                JanusDataGrid.selectEditedRow(this.DataGridTableStyle.DataGrid, rowNum);
                 base.Edit(source, rowNum, bounds, readOnly, instantText, cellIsVisible);
                 // Repaint at once so the row's new colour shows while the edit is in progress.
                 this.DataGridTableStyle.DataGrid.Invalidate();

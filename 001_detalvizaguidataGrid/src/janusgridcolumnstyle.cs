@@ -117,7 +117,7 @@ namespace de.talviza.gui.dataGrid
             // permission.
             if (janusGrid.JanusGridEventHandler.handleDataColumnEditingStart(rowNum))
             {
-                this.DataGridTableStyle.DataGrid.Select(rowNum);
+                JanusDataGrid.selectEditedRow(this.DataGridTableStyle.DataGrid, rowNum);
                 // The row is selected and redrawn even when the edit is then refused, so the user
                 // sees which row was rejected.
                 if (!(janusGrid.JanusGridHandler.getWritePermission(columnIndex, (uint)rowNum)))

@@ -21,13 +21,14 @@ namespace Example
 			public JanusGridColumnButtons Buttons;
 			public bool Readonly, Overwriteable, Mandatory, Sortable = true, Relation;
 			public string[] Values = new string[0];
+			public int Width = 10;
 
 			public string getColumnName() { return Name; }
 			public string getColumnErgName() { return ErgName; }
 			public JanusGridColumnType getColumnType() { return Type; }
 			public JanusGridColumnAlignment getAlignment() { return Alignment; }
 			public JanusGridColumnButtons getColumnButtons() { return Buttons; }
-			public int getPreferredColumnWidth() { return 10; }
+			public int getPreferredColumnWidth() { return Width; }
 			public bool isColumnReadonly() { return Readonly; }
 			public bool isColumnOverwriteable() { return Overwriteable; }
 			public bool isColumnMandatory() { return Mandatory; }
@@ -101,10 +102,10 @@ namespace Example
 			new ColumnInfo { Name = "due", ErgName = "Due", Type = JanusGridColumnType.Date },
 			new ColumnInfo { Name = "start", ErgName = "Start", Type = JanusGridColumnType.Time },
 			new ColumnInfo { Name = "changed", ErgName = "Changed", Type = JanusGridColumnType.Timestamp, Sortable = false },
-			new ColumnInfo { Name = "price", ErgName = "Price", Type = JanusGridColumnType.Currency, Values = new[] { "EUR", "USD" } },
+			new ColumnInfo { Name = "price", ErgName = "Price", Type = JanusGridColumnType.Currency, Readonly = true, Overwriteable = true, Width = 20, Values = new[] { "EUR", "USD" } },
 			new ColumnInfo { Name = "status", ErgName = "Status", Type = JanusGridColumnType.Enumeration_Fixed, Values = new[] { "new", "active", "retired" } },
 			new ColumnInfo { Name = "tag", ErgName = "Tag", Type = JanusGridColumnType.Enumeration_Extensible, Values = new[] { "red", "green" } },
-			new ColumnInfo { Name = "owner", ErgName = "Owner", Type = JanusGridColumnType.ObjectReference, Relation = true,
+			new ColumnInfo { Name = "owner", ErgName = "Owner", Type = JanusGridColumnType.ObjectReference, Relation = true, Width = 22,
 				Buttons = JanusGridColumnButtons.NewEditButton | JanusGridColumnButtons.SelectButton | JanusGridColumnButtons.DisconnectButton | JanusGridColumnButtons.DeleteButton },
 			new ColumnInfo { Name = "group", ErgName = "Group", Type = JanusGridColumnType.DropDownListReference, Relation = true,
 				Buttons = JanusGridColumnButtons.NewEditButton | JanusGridColumnButtons.DeleteButton },
@@ -140,6 +141,7 @@ namespace Example
 					columns[9].Values[i % 2], Owners[i % 3], Groups[i % 3], "K" + i },
 				Overwritten = new bool[columns.Count], OwnerOid = "o" + i % 3, GroupOid = "g" + i % 3 });
 			Table[Table.Count - 1].Overwritten[1] = i % 2 == 0;
+			Table[Table.Count - 1].Overwritten[7] = i % 3 != 1;
 		}
 
 		/// <summary>Sorts the table by the sort expression ("+name", "-name", "Ref_owner", "-Ref_owner"; "" leaves it).</summary>
@@ -149,7 +151,7 @@ namespace Example
 			int c = columns.FindIndex(col => col.Name == name);
 			if (c < 0)
 				return;
-			Func<Row, object> key = r => r.Values[c] is string[] ? double.Parse(((string[])r.Values[c])[0], CultureInfo.InvariantCulture) : r.Values[c];
+			Func<Row, object> key = r => r.Values[c] is string[] ? (double.TryParse(((string[])r.Values[c])[0], NumberStyles.Float, CultureInfo.InvariantCulture, out double amount) ? amount : double.MinValue) : r.Values[c];
 			List<Row> sorted = (SortExpression.StartsWith("-") ? Table.OrderByDescending(key) : Table.OrderBy(key)).ToList();
 			Table.Clear();
 			Table.AddRange(sorted);
