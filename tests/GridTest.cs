@@ -143,6 +143,32 @@ namespace Tests
 			Assert.Equal(5, invalidRow);
 		}
 
+		private string[] SortedStyles()
+		{
+			return dataGrid.TableStyles[0].GridColumnStyles.Cast<DataGridColumnStyle>().Where(c => (c is JanusGridBoolColumn
+				? ((JanusGridBoolColumn)c).ColumnSortDirection : ((JanusGridColumnStyle)c).ColumnSortDirection) != JanusGridColumnStyle.SortDirection.Unsorted)
+				.Select(c => c.MappingName).ToArray();
+		}
+
+		[Fact]
+		public void SortColumnsAfterTheKeyedColumnAreFoundByName()
+		{
+			// The keyed column 10 has no style: Owner (column 11) is style 10, Group (column 12) style 11.
+			ClickHeader(10);
+			Assert.Equal("Ref_owner", host.SortExpression);
+			ClickHeader(11);
+			Assert.Equal("Ref_group", host.SortExpression);
+			Assert.Equal(new[] { "group" }, SortedStyles());
+			Assert.Equal(0, host.Grid.getColumnWidthInChars(10));
+			Assert.InRange(host.Grid.getColumnWidthInChars(11), 21, 22);
+
+			// A default sort on the last column marks it when the grid is built.
+			host.SortExpression = "-group";
+			host.Grid.createGrid();
+			host.Grid.updateGridData();
+			Assert.Equal(new[] { "group" }, SortedStyles());
+		}
+
 		[Fact]
 		public void HeaderClickSortsThroughTheHostAndSelectionIsReported()
 		{
@@ -152,8 +178,6 @@ namespace Tests
 			Assert.Equal("Item Z77", Cell(0, "name"));
 			ClickHeader(2);
 			Assert.Equal("", host.SortExpression);
-			ClickHeader(10);
-			Assert.Equal("Ref_owner", host.SortExpression);
 			Assert.Contains("handleInvalidSortColumn changed", Helpers.ConsoleOutput(() => ClickHeader(6)));
 
 			host.Grid.selectRow(5);

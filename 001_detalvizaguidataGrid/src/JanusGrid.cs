@@ -486,15 +486,9 @@ namespace de.talviza.gui.dataGrid
 		/// </summary>
 		private void updateTableHeaderForSorting(string sSortColumn, SortDirection sortDirection)
 		{
-			// determine column number the sort column is related to
-			int columnNumber = 0, colCount = this.janusGridInfo.getColumnCount();
-			DataColumnCollection colCollection = this.DataTable.Columns;
-			for(int i = 0; i < colCount; i++) {
-				if(colCollection[i].ColumnName == sSortColumn) {
-					columnNumber = i;
-					break;
-				}
-			}
+			// determine the style number the sort column is related to, by name
+			GridColumnStylesCollection colStyles = this.dataGrid.TableStyles[0].GridColumnStyles;
+			int columnNumber = Math.Max(0, colStyles.IndexOf(colStyles[sSortColumn]));
 			
 			int oldSortColumn = this.sortColumn;
 
@@ -939,7 +933,7 @@ namespace de.talviza.gui.dataGrid
 					
 					// Initial sort direction column
 					if(columnInfo.getColumnName() == sSortColumn) {
-						sortColumn = columnNum;
+						sortColumn = myStyle.GridColumnStyles.Count;
 						switch(sortDirection) {
 							case SortDirection.Ascending:
 								if(columnStyle is JanusGridColumnStyle) {
@@ -1106,8 +1100,9 @@ namespace de.talviza.gui.dataGrid
 			log.Debug("L1: JanusGrid.getColumnWidthInChars()");
 
 			GridColumnStylesCollection colStyles = dataGrid.TableStyles[0].GridColumnStyles;
-			if(iCol >= 0 && iCol < colStyles.Count) {
-				DataGridColumnStyle colStyle = colStyles[iCol];
+			// The style is found by name: a KeyedObjectReference column has none.
+			if(iCol >= 0 && iCol < dataTable.Columns.Count && colStyles[dataTable.Columns[iCol].ColumnName] != null) {
+				DataGridColumnStyle colStyle = colStyles[dataTable.Columns[iCol].ColumnName];
 
 				// calculate the width of one character in the DataGrid using the current font type
 				// and size
@@ -1555,7 +1550,7 @@ namespace de.talviza.gui.dataGrid
 							sortDirection = (sortedColumn as JanusGridBoolColumn).ColumnSortDirection;
 						}
 						
-						IJanusGridColumnInfo columnInfo = janusGrid.janusGridInfo.getColumnInfo(janusGrid.sortColumn);
+						IJanusGridColumnInfo columnInfo = janusGrid.janusGridInfo.getColumnInfo(janusGrid.dataTable.Columns.IndexOf(sortedColumn.MappingName));
 						string sSortColumn = "";
 						// The sort expression is "+name" or "-name". Relation columns use
 						// "Ref_name" or "-Ref_name". Unsorted gives "".
@@ -1588,7 +1583,7 @@ namespace de.talviza.gui.dataGrid
 					}
 					else if(hti.Column >= 0) {
 	                    // non-sortable column header clicked
-						janusGrid.JanusGridHandler.handleInvalidSortColumn((uint)hti.Column);
+						janusGrid.JanusGridHandler.handleInvalidSortColumn((uint)janusGrid.dataTable.Columns.IndexOf(tableStyle.GridColumnStyles[hti.Column].MappingName));
 					}
 				}
 				janusGrid.Refresh();

@@ -105,11 +105,11 @@ namespace Example
 			new ColumnInfo { Name = "price", ErgName = "Price", Type = JanusGridColumnType.Currency, Readonly = true, Overwriteable = true, Width = 20, Values = new[] { "EUR", "USD" } },
 			new ColumnInfo { Name = "status", ErgName = "Status", Type = JanusGridColumnType.Enumeration_Fixed, Values = new[] { "new", "active", "retired" } },
 			new ColumnInfo { Name = "tag", ErgName = "Tag", Type = JanusGridColumnType.Enumeration_Extensible, Values = new[] { "red", "green" } },
+			new ColumnInfo { Name = "key", ErgName = "Key", Type = JanusGridColumnType.KeyedObjectReference, Relation = true },
 			new ColumnInfo { Name = "owner", ErgName = "Owner", Type = JanusGridColumnType.ObjectReference, Relation = true, Width = 22,
 				Buttons = JanusGridColumnButtons.NewEditButton | JanusGridColumnButtons.SelectButton | JanusGridColumnButtons.DisconnectButton | JanusGridColumnButtons.DeleteButton },
 			new ColumnInfo { Name = "group", ErgName = "Group", Type = JanusGridColumnType.DropDownListReference, Relation = true,
 				Buttons = JanusGridColumnButtons.NewEditButton | JanusGridColumnButtons.DeleteButton },
-			new ColumnInfo { Name = "key", ErgName = "Key", Type = JanusGridColumnType.KeyedObjectReference, Relation = true },
 		};
 		public readonly List<Row> Table = new List<Row>();
 		public readonly Dictionary<int, Row> Pending = new Dictionary<int, Row>();
@@ -138,7 +138,7 @@ namespace Example
 				Values = new object[] { i % 3 == 0, i * 10, "Item " + (char)('A' + i % 26) + i, (i * 0.25).ToString(CultureInfo.InvariantCulture),
 					new DateTime(2024, 1, 1).AddDays(i), new DateTime(1, 1, 1, 8 + i % 10, i % 60, 0), new DateTime(2024, 3, 1, 12, 0, 0).AddHours(i),
 					new[] { (i * 1.5).ToString(CultureInfo.InvariantCulture), i % 2 == 0 ? "EUR" : "USD" }, columns[8].Values[i % 3],
-					columns[9].Values[i % 2], Owners[i % 3], Groups[i % 3], "K" + i },
+					columns[9].Values[i % 2], "K" + i, Owners[i % 3], Groups[i % 3] },
 				Overwritten = new bool[columns.Count], OwnerOid = "o" + i % 3, GroupOid = "g" + i % 3 });
 			Table[Table.Count - 1].Overwritten[1] = i % 2 == 0;
 			Table[Table.Count - 1].Overwritten[7] = i % 3 != 1;
@@ -305,9 +305,9 @@ namespace Example
 		private void SetRelation(uint columnIndex, uint rowIndex, string oid, string action)
 		{
 			Row row = Table[(int)rowIndex];
-			string[] texts = columnIndex == 10 ? Owners : Groups;
+			string[] texts = columnIndex == 11 ? Owners : Groups;
 			row.Values[columnIndex] = oid == null ? "" : texts[int.Parse(oid.Substring(1))];
-			if (columnIndex == 10) row.OwnerOid = oid; else row.GroupOid = oid;
+			if (columnIndex == 11) row.OwnerOid = oid; else row.GroupOid = oid;
 			Console.WriteLine(action + " " + columns[(int)columnIndex].Name + " row " + rowIndex + " -> " + row.Values[columnIndex]);
 			Grid.updateGridDataRow(rowIndex);
 		}
