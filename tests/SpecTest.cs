@@ -191,6 +191,77 @@ namespace Tests
 			Assert.NotNull(doc.SelectSingleNode("//ExtentDescription/RelationDescription[@relName='employer' and @filter=\"city = 'Bremen'\"]"));
 		}
 
+		private static TreeNode Child(TreeNode node, string text)
+		{
+			return node.Nodes.Cast<TreeNode>().First(n => n.Text == text);
+		}
+
+		private static XmlDocument Export(string xml)
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml(xml.Substring(xml.IndexOf("<XmlDescription")));
+			return doc;
+		}
+
+		[Fact]
+		public void AllAttributesReplaceExplicitOnesInTheTreeAndTheExport()
+		{
+			string xml, reloaded;
+			Assert.True(Show("export", null, Language.de, out xml, Editor(editor => {
+				TreeView descriptions = Find<TreeView>(editor, "descriptionTree");
+				TreeNode person = ModelNode(editor, "Person"), attributes = Child(person, "[Attributes]"), employer = Child(person, "employer");
+				AddExtent(editor, "Person");
+				TreeNode extent = descriptions.Nodes[0].Nodes[0];
+				SelectAndChoose(editor, Child(attributes, "salary"), extent, 0);
+				SelectAndChoose(editor, attributes, extent, 0);
+
+				// A relation description takes the related class's attributes from the relation's own [Attributes] node.
+				SelectAndChoose(editor, employer, extent, 0);
+				TreeNode relation = extent.LastNode;
+				SelectAndChoose(editor, Child(employer.Nodes[0], "city"), relation, 0);
+				Find<TreeView>(editor, "modelTree").SelectedNode = employer.Nodes[0];
+				Assert.True(Find<ToolBar>(editor, "toolBar1").Buttons[0].Enabled);
+				descriptions.ContextMenu.MenuItems[0].PerformClick();
+				Find<Button>(editor, "btnOk").PerformClick();
+			})));
+			Assert.Equal(new[] { "name", "age", "salary", "name", "city" },
+				Export(xml).SelectNodes("//Attribute/@name").Cast<XmlNode>().Select(a => a.Value));
+
+			// Reloaded, the relation shows one "Attributes [all]"; an added attribute replaces it in the tree and the export.
+			string file = Path.GetTempFileName();
+			File.WriteAllText(file, xml, Encoding.Unicode);
+			Assert.True(Show("", file, Language.uk, out reloaded, Editor(editor => {
+				TreeNode relation = Find<TreeView>(editor, "descriptionTree").Nodes[0].Nodes[0].LastNode;
+				Assert.Equal(new[] { "Attributes [all]" }, relation.Nodes.Cast<TreeNode>().Select(n => n.Text));
+				TreeNode employer = Child(ModelNode(editor, "Person"), "employer");
+				Find<TreeView>(editor, "modelTree").SelectedNode = employer;
+				SelectAndChoose(editor, Child(employer.Nodes[0], "name"), relation, 0);
+				Assert.Equal(new[] { "Attribute [name]" }, relation.Nodes.Cast<TreeNode>().Select(n => n.Text));
+				Find<Button>(editor, "btnOk").PerformClick();
+			})));
+			File.Delete(file);
+			Assert.Equal(new[] { "name" }, Export(reloaded).SelectNodes("//RelationDescription/Attribute/@name").Cast<XmlNode>().Select(a => a.Value));
+		}
+
+		[Fact]
+		public void RefusedObjectIdLeavesTheEarlierOne()
+		{
+			string xml;
+			TreeView descriptions = null;
+			Assert.True(Show("export", null, Language.uk, out xml,
+				Editor(editor => {
+					descriptions = Find<TreeView>(editor, "descriptionTree");
+					SelectAndChoose(editor, ModelNode(editor, "Person").Nodes[0], descriptions.Nodes[0], 1);
+				}),
+				("ObjectDescriptionPropsForm", dialog => Confirm(dialog, "tbObjectId", "anna")),
+				Editor(editor => SelectAndChoose(editor, ModelNode(editor, "Person").Nodes[0], descriptions.Nodes[0].Nodes[0], 2)),
+				("ObjectDescriptionPropsForm", dialog => Confirm(dialog, "tbObjectId", "1bad")),
+				("", messageBox => messageBox.Close()),
+				("ObjectDescriptionPropsForm", dialog => Find<Button>(dialog, "btnCancel").PerformClick()),
+				Editor(editor => Find<Button>(editor, "btnOk").PerformClick())));
+			Assert.NotNull(Export(xml).SelectSingleNode("/XmlDescription/ObjectDescription[@className='Person' and @oid='anna']"));
+		}
+
 		[Fact]
 		public void ModelReadsForwardReferencesAndCardinalities()
 		{

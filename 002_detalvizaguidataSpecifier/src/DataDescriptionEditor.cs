@@ -1112,13 +1112,10 @@ namespace de.talviza.gui.dataSpecifier
 				TreeNode relationNode = addRelationDescription(
 					relationDesc, null, treeNode);
 				// For relations the count is compared with the attributes of the related class,
-				// not the class declaring the relation.
-				if (relationDesc.getAttributeDescriptions().Length ==
+				// not the class declaring the relation. All of them keep the "Attributes [all]"
+				// node created by addRelationDescription, as for extents.
+				if (relationDesc.getAttributeDescriptions().Length !=
 					relationDesc.JRelation.RelationClass.getJAttributes(true).Length)
-				{
-					addAllAttributes(relationNode);
-				}
-				else
 				{
 					AttributeDescription[] attrDescs =
 						relationDesc.getAttributeDescriptions();
@@ -1160,7 +1157,7 @@ namespace de.talviza.gui.dataSpecifier
 
 				// JAllAttributes
 				TreeNode attributesNode = new TreeNode("[Attributes]", 3, 3);
-				attributesNode.Tag = relation.JClass.getJAllAttributes();
+				attributesNode.Tag = relation.RelationClass.getJAllAttributes();
 				relationNode.Nodes.Add(attributesNode);
 
 				// Attributes of the class and its superclasses
@@ -1456,13 +1453,19 @@ namespace de.talviza.gui.dataSpecifier
 			// JAllAttributes => Attribute
 			else if (modelTreeTag is JClass.JAllAttributes)
 			{
-				// Explicit attribute nodes are replaced by one "Attributes [all]" node, then
-				// descriptions for every attribute are created for the owner again.
+				// Explicit attribute nodes and their descriptions are replaced by one "Attributes
+				// [all]" node, then descriptions for every attribute are created for the owner.
 				addAllAttributes(descTreeNode);
 				
 				// create the class' and the superclasses' own attribute descriptions
 				TreeNode theNode = descTreeNode.Tag is AttributeDescription ?
 					descTreeNode.Parent : descTreeNode;
+				if (theNode.Tag is ExtentDescription)
+					((ExtentDescription)theNode.Tag).removeAttributeDescriptions();
+				else if (theNode.Tag is ObjectDescription)
+					((ObjectDescription)theNode.Tag).removeAttributeDescriptions();
+				else if (theNode.Tag is RelationDescription)
+					((RelationDescription)theNode.Tag).removeAttributeDescriptions();
 				createAttributeDescriptionsForClass(theNode.Tag);
 			}
 

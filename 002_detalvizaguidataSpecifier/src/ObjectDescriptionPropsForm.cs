@@ -74,7 +74,7 @@ namespace de.talviza.gui.dataSpecifier
 
 			this.btnOk.Click += new System.EventHandler(this.eventHandler.handleButtonOkClick);
 			// The check runs on Closing so a bad id can cancel the close. The OK click handler has
-			// already run by then and copied the text into the model.
+			// already run by then and copied the inputs into the model only if they pass it.
 			this.Closing += new System.ComponentModel.CancelEventHandler(this.eventHandler.handleCancel);
 			this.tbObjectId.BackColor = System.Drawing.Color.Yellow;
 			this.tbObjectId.Text = objectDesc.IdObject;
@@ -251,7 +251,8 @@ namespace de.talviza.gui.dataSpecifier
 
 			public void handleButtonOkClick(object sender, System.EventArgs e)
 			{
-				this.objectDescriptionPropsForm.transferControlDataToModel();
+				if(this.objectDescriptionPropsForm.checkForm(new System.Text.StringBuilder()))
+					this.objectDescriptionPropsForm.transferControlDataToModel();
 			}
 
 			/// <summary>
