@@ -73,12 +73,17 @@ namespace Tests
 		public void OkCommitsChangedField()
 		{
 			ShowForm(form => {
+				Assert.Equal("Person bearbeiten", form.Text);
 				Assert.Equal("41", Field(form, "41").Text);
-				Assert.Contains("new", Helpers.All(form).OfType<ComboBox>().Single().Items.Cast<string>());
+				ComboBox status = Helpers.All(form).OfType<ComboBox>().Single();
+				Assert.Contains("new", status.Items.Cast<string>());
+				Assert.Equal("active", status.SelectedItem);
 				Field(form, "41").Text = "50";
+				status.SelectedItem = "retired";
 				Click(form, "OK");
 			});
 			Assert.Equal("50", anna.getAttribute("age"));
+			Assert.Equal("retired", anna.getAttribute("status"));
 			Assert.Equal(0, server.LockCount);
 		}
 

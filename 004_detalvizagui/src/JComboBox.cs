@@ -136,6 +136,9 @@ namespace de.talviza.gui
             	
             	foreach(string tmpStr in constants)
             	    netComboBox.Items.Add(tmpStr); //decodierten Listeninhalt in die Combobox kopieren
+
+            	// Selects the object's value; a value that is not in the list selects nothing.
+            	netComboBox.SelectedIndex=netComboBox.Items.IndexOf(this.PDObject.getAttribute(this.modelAttribut));
             }
 
 			// The entries are filled before the base class runs its own data step.
@@ -147,6 +150,11 @@ namespace de.talviza.gui
         /// </summary>
         public override void getControlData()
         {
+			// Read-only or unbound controls, and a list without a choice, write nothing back.
+			if(this.BoundToObject && !this.valueReadonly && this.netComboBox.SelectedItem!=null)
+			{
+				this.PDObject.setAttribute(this.modelAttribut,(string)this.netComboBox.SelectedItem);
+			}
 			base.getControlData();
         }
 

@@ -275,6 +275,14 @@ namespace de.talviza.gui
         	// auslesen von Dokumentweiten Attributen
             modelClass=docElement.GetAttribute("modelClass");
 
+            //	Dialogtitel: das Title-Element in der Sprache des Dialogs, wie beim JGroupBox
+            if(this.language==LanguageT.De)
+            {
+                XmlElement titleElement=docElement.SelectSingleNode("Title[@lang='de']") as XmlElement;
+                if(titleElement!=null)
+                    this.title=titleElement.GetAttribute("value");
+            }
+
             // A zero size means no limit in Windows Forms, so missing min or max attributes leave
             // the form unbounded.
             System.Drawing.Size minSize=new Size(0,0);
