@@ -84,8 +84,7 @@ namespace Tests
 				Find<Button>(editor, "btnOk").PerformClick();
 			}));
 			Assert.True(access.show(ModelXml, "export", null, Language.uk, null, null, null, out xml, out specs));
-			XmlDocument doc = new XmlDocument();
-			doc.LoadXml(xml.Substring(xml.IndexOf("<XmlDescription")));
+			XmlDocument doc = Export(xml);
 			Assert.Equal("export", doc.DocumentElement.GetAttribute("rootTag"));
 			Assert.NotNull(doc.SelectSingleNode("/XmlDescription/ExtentDescription[@className='Company']/Attribute[@name='city']"));
 
@@ -183,8 +182,7 @@ namespace Tests
 				("RelationDescriptionPropsForm", dialog => Confirm(dialog, "tbFilterExpr", "city = 'Bremen'")),
 				Editor(editor => Find<Button>(editor, "btnOk").PerformClick())));
 
-			XmlDocument doc = new XmlDocument();
-			doc.LoadXml(xml.Substring(xml.IndexOf("<XmlDescription")));
+			XmlDocument doc = Export(xml);
 			Assert.Equal("people", doc.DocumentElement.GetAttribute("rootTag"));
 			Assert.NotNull(doc.SelectSingleNode("/XmlDescription/ExtentDescription[@className='Person' and @sort='-age']"));
 			Assert.NotNull(doc.SelectSingleNode("/XmlDescription/ObjectDescription[@className='Person' and @oid='anna']"));

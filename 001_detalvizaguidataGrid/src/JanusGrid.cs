@@ -1101,8 +1101,8 @@ namespace de.talviza.gui.dataGrid
 
 			GridColumnStylesCollection colStyles = dataGrid.TableStyles[0].GridColumnStyles;
 			// The style is found by name: a KeyedObjectReference column has none.
-			if(iCol >= 0 && iCol < dataTable.Columns.Count && colStyles[dataTable.Columns[iCol].ColumnName] != null) {
-				DataGridColumnStyle colStyle = colStyles[dataTable.Columns[iCol].ColumnName];
+			DataGridColumnStyle colStyle = iCol >= 0 && iCol < dataTable.Columns.Count ? colStyles[dataTable.Columns[iCol].ColumnName] : null;
+			if(colStyle != null) {
 
 				// calculate the width of one character in the DataGrid using the current font type
 				// and size

@@ -1460,12 +1460,7 @@ namespace de.talviza.gui.dataSpecifier
 				// create the class' and the superclasses' own attribute descriptions
 				TreeNode theNode = descTreeNode.Tag is AttributeDescription ?
 					descTreeNode.Parent : descTreeNode;
-				if (theNode.Tag is ExtentDescription)
-					((ExtentDescription)theNode.Tag).removeAttributeDescriptions();
-				else if (theNode.Tag is ObjectDescription)
-					((ObjectDescription)theNode.Tag).removeAttributeDescriptions();
-				else if (theNode.Tag is RelationDescription)
-					((RelationDescription)theNode.Tag).removeAttributeDescriptions();
+				removeAttributeDescriptions(theNode.Tag);
 				createAttributeDescriptionsForClass(theNode.Tag);
 			}
 
@@ -1602,12 +1597,7 @@ namespace de.talviza.gui.dataSpecifier
 				// While the owner showed "Attributes [all]", it held a description for every
 				// attribute, filled by createAttributeDescriptionsForClass. These are removed so
 				// that from now on only explicitly added attributes remain.
-				if (theNode.Tag is ExtentDescription)
-					((ExtentDescription)theNode.Tag).removeAttributeDescriptions();
-				else if (theNode.Tag is ObjectDescription)
-					((ObjectDescription)theNode.Tag).removeAttributeDescriptions();
-				else if (theNode.Tag is RelationDescription)
-					((RelationDescription)theNode.Tag).removeAttributeDescriptions();
+				removeAttributeDescriptions(theNode.Tag);
 			}
 			else
 			{
@@ -1626,12 +1616,7 @@ namespace de.talviza.gui.dataSpecifier
 						// index 0 is that node here. The loop breaks right after the removal, so
 						// the enumerator is never advanced over the changed collection.
 						descTreeNode.Nodes.RemoveAt(0);
-						if (theNode.Tag is ExtentDescription)
-							((ExtentDescription)theNode.Tag).removeAttributeDescriptions();
-						else if (theNode.Tag is ObjectDescription)
-							((ObjectDescription)theNode.Tag).removeAttributeDescriptions();
-						else if (theNode.Tag is RelationDescription)
-							((RelationDescription)theNode.Tag).removeAttributeDescriptions();
+						removeAttributeDescriptions(theNode.Tag);
 						break;
 					}
 					else if (theTag is AttributeDescription)
@@ -1692,6 +1677,20 @@ namespace de.talviza.gui.dataSpecifier
 			theNode.Nodes.Insert(index, attrNode);
 			theNode.Expand();
 			descriptionTree.EndUpdate();
+		}
+
+		/// <summary>
+		/// Removes all attribute descriptions of an extent, object or relation description.
+		/// </summary>
+		/// <param name="description">Tag of the owner's tree node.</param>
+		private static void removeAttributeDescriptions(object description)
+		{
+			if (description is ExtentDescription)
+				((ExtentDescription)description).removeAttributeDescriptions();
+			else if (description is ObjectDescription)
+				((ObjectDescription)description).removeAttributeDescriptions();
+			else if (description is RelationDescription)
+				((RelationDescription)description).removeAttributeDescriptions();
 		}
 
 		/// <summary>
