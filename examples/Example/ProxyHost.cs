@@ -51,9 +51,14 @@ namespace Example
 			ClientInfo clientInfo = proxy.registerClient();
 			Console.WriteLine("registered as client " + clientInfo.ClientId);
 			PDObject obj = pdClass.ptr(oid, clientInfo);
-			Console.WriteLine("object " + obj.OID + " (class " + obj.Id + "): " + attribute + " = " + obj.getAttribute(attribute));
-			obj.setAttribute(attribute, value);
-			Console.WriteLine("after setAttribute: " + attribute + " = " + obj.getAttribute(attribute));
+			if (obj == null)
+				Console.WriteLine("there is no object " + oid);
+			else
+			{
+				Console.WriteLine("object " + obj.OID + " (class " + obj.Id + "): " + attribute + " = " + obj.getAttribute(attribute));
+				obj.setAttribute(attribute, value);
+				Console.WriteLine("after setAttribute: " + attribute + " = " + obj.getAttribute(attribute));
+			}
 			proxy.unregisterClient(clientInfo);
 			Console.WriteLine("unregistered");
 		}

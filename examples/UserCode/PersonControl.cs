@@ -101,13 +101,28 @@ namespace UserCode
 		public override void getControlData()
 		{
 			PersonName = nameBox.Text;
-			Age = ageBox.Text == "" ? int.MinValue : int.Parse(ageBox.Text);
-			Salary = salaryBox.Text == "" ? double.NaN : double.Parse(salaryBox.Text, CultureInfo.InvariantCulture);
+			Age = Parse(ageBox.Text, int.MinValue, Age, int.Parse);
+			Salary = Parse(salaryBox.Text, double.NaN, Salary, s => double.Parse(s, CultureInfo.InvariantCulture));
 			Active = activeBox.Checked;
-			if (sinceBox.Text != "") Since = Date.parse(sinceBox.Text);
-			if (startBox.Text != "") Start = Time.parse(startBox.Text);
-			if (modifiedBox.Text != "") LastModified = DateTime.ParseExact(modifiedBox.Text, DATE_TIME_FORMAT, null);
-			Budget = budgetBox.Text == "" ? Currency.NaN : Currency.parse(budgetBox.Text);
+			Since = Parse(sinceBox.Text, Since, Since, Date.parse);
+			Start = Parse(startBox.Text, Start, Start, Time.parse);
+			LastModified = Parse(modifiedBox.Text, LastModified, LastModified, s => DateTime.ParseExact(s, DATE_TIME_FORMAT, null));
+			Budget = Parse(budgetBox.Text, Currency.NaN, Budget, Currency.parse);
+		}
+
+		/// <summary>Empty text gives <paramref name="empty"/>; text that does not parse keeps the previous value.</summary>
+		private static T Parse<T>(string text, T empty, T previous, Func<string, T> parse)
+		{
+			if (text == "")
+				return empty;
+			try
+			{
+				return parse(text);
+			}
+			catch (Exception e) when (e is FormatException || e is OverflowException)
+			{
+				return previous;
+			}
 		}
 
 		public override bool notifyControl(string notification)
