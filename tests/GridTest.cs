@@ -64,6 +64,12 @@ namespace Tests
 			string output = Helpers.ConsoleOutput(() => host.Grid.selectRow(250));
 			Assert.Contains("handleGridComponentNeedsData", output);
 			Assert.Equal(host.Table[250].Values[2], Cell(250, "name"));
+
+			// A view moved by keys loads its rows, and the blank check box it edits first writes nothing.
+			EditCell(0, 0);
+			EditCell(150, 0);
+			Assert.Equal(host.Table[150].Values[2], Cell(150, "name"));
+			Assert.Empty(host.Pending);
 		}
 
 		[Fact]
@@ -127,6 +133,18 @@ namespace Tests
 			((DataGridTextBoxColumn)dataGrid.TableStyles[0].GridColumnStyles[1]).TextBox.Text = "55";
 			EditCell(row, 2);
 			Assert.Equal(55, host.Pending[row].Values[1]);
+		}
+
+		[Fact]
+		public void ValueNotSetLeavesTheCellEmptyAfterASort()
+		{
+			int row = host.Table.FindIndex(r => (string)r.Values[2] == "Item I8");
+			host.Table[row].Values[1] = null;
+			ClickHeader(1);
+			Assert.Equal("+qty", host.SortExpression);
+			Assert.Equal("", Cell(0, "qty"));
+			Assert.Equal("Item I8", Cell(0, "name"));
+			Assert.Equal("0", Cell(1, "qty"));
 		}
 
 		[Fact]

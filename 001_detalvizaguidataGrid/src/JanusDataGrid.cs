@@ -46,6 +46,7 @@ namespace de.talviza.gui.dataGrid {
 			// register events
 			MouseDown			+= new MouseEventHandler(eventHandler.handleDataGridMouseDown);
 			VertScrollBar.Scroll	+= new ScrollEventHandler(handleVertScrollBarScrolled);
+			VertScrollBar.ValueChanged += new EventHandler(handleVertScrollBarValueChanged);
 			HorizScrollBar.Scroll+= new ScrollEventHandler(handleHorizScrollBarScrolled);
 			Resize				+= new EventHandler(eventHandler.handleDataGridResized);
 			Enter				+= new EventHandler(handleEnter);
@@ -291,6 +292,17 @@ namespace de.talviza.gui.dataGrid {
 				Invalidate();
 				Update();
 			}
+		}
+
+		/// <summary>
+		/// The wheel and the keys move the view by setting the scroll bar's value, which raises no
+		/// Scroll event, so the rows now in view are asked for here. While the scroll bar holds the
+		/// mouse (arrow, track or thumb drag), its Scroll events do that.
+		/// </summary>
+		private void handleVertScrollBarValueChanged(object sender, EventArgs e)
+		{
+			if (!VertScrollBar.Capture)
+				handleVertScrollBarScrolled(sender, new ScrollEventArgs(ScrollEventType.EndScroll, VertScrollBar.Value));
 		}
 
 		private void handleHorizScrollBarScrolled(object sender, ScrollEventArgs e)

@@ -339,6 +339,9 @@ namespace de.talviza.gui.dataGrid
 				bool readOnly = columnInfo.isColumnOverwriteable();
 				// check if the data row contains a value for the current column
 				bool valueIsSet = dataRowData.isValueSet(colIndex);
+				// A value that is not set leaves the cell empty; the cases below write set values.
+				if(!valueIsSet && columnInfo.getColumnType() != JanusGridColumnType.KeyedObjectReference)
+					dataRow[columnInfo.getColumnName()] = DBNull.Value;
 
 				switch(columnInfo.getColumnType()) {
 					// Nothing is written for this column type. createGrid gives it no column
@@ -419,8 +422,8 @@ namespace de.talviza.gui.dataGrid
 						}
 						break;
 
-					// Unlike the typed columns above, enumerations and references are written even
-					// when isValueSet is false, using whatever getStringValue returns.
+					// Enumerations and references are written even when isValueSet is false,
+					// using whatever getStringValue returns in place of the empty cell.
 					case JanusGridColumnType.Enumeration_Fixed:
 						string strEnumFixed;
 						dataRowData.getStringValue(colIndex, out strEnumFixed);

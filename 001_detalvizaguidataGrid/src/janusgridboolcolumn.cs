@@ -161,6 +161,9 @@ namespace de.talviza.gui.dataGrid
                 if (oldValue.Equals(value))
                     return;
             }
+            // Mono's NullValue is null, not DBNull as in .NET, so an empty cell reads as null there.
+            else if (value == null)
+                return;
             base.SetColumnValueAtRow(source, row, value);
         }
     }

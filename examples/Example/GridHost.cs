@@ -99,16 +99,16 @@ namespace Example
 			new ColumnInfo { Name = "qty", ErgName = "Quantity", Type = JanusGridColumnType.Integer, Alignment = JanusGridColumnAlignment.Right, Readonly = true, Overwriteable = true },
 			new ColumnInfo { Name = "name", ErgName = "Name", Type = JanusGridColumnType.String, Mandatory = true },
 			new ColumnInfo { Name = "weight", ErgName = "Weight", Type = JanusGridColumnType.Double, Alignment = JanusGridColumnAlignment.Right },
-			new ColumnInfo { Name = "due", ErgName = "Due", Type = JanusGridColumnType.Date },
-			new ColumnInfo { Name = "start", ErgName = "Start", Type = JanusGridColumnType.Time },
-			new ColumnInfo { Name = "changed", ErgName = "Changed", Type = JanusGridColumnType.Timestamp, Sortable = false },
+			new ColumnInfo { Name = "due", ErgName = "Due", Type = JanusGridColumnType.Date, Width = 18 },
+			new ColumnInfo { Name = "start", ErgName = "Start", Type = JanusGridColumnType.Time, Width = 16 },
+			new ColumnInfo { Name = "changed", ErgName = "Changed", Type = JanusGridColumnType.Timestamp, Sortable = false, Width = 27 },
 			new ColumnInfo { Name = "price", ErgName = "Price", Type = JanusGridColumnType.Currency, Readonly = true, Overwriteable = true, Width = 20, Values = new[] { "EUR", "USD" } },
 			new ColumnInfo { Name = "status", ErgName = "Status", Type = JanusGridColumnType.Enumeration_Fixed, Values = new[] { "new", "active", "retired" } },
 			new ColumnInfo { Name = "tag", ErgName = "Tag", Type = JanusGridColumnType.Enumeration_Extensible, Values = new[] { "red", "green" } },
 			new ColumnInfo { Name = "key", ErgName = "Key", Type = JanusGridColumnType.KeyedObjectReference, Relation = true },
 			new ColumnInfo { Name = "owner", ErgName = "Owner", Type = JanusGridColumnType.ObjectReference, Relation = true, Width = 22,
 				Buttons = JanusGridColumnButtons.NewEditButton | JanusGridColumnButtons.SelectButton | JanusGridColumnButtons.DisconnectButton | JanusGridColumnButtons.DeleteButton },
-			new ColumnInfo { Name = "group", ErgName = "Group", Type = JanusGridColumnType.DropDownListReference, Relation = true,
+			new ColumnInfo { Name = "group", ErgName = "Group", Type = JanusGridColumnType.DropDownListReference, Relation = true, Width = 18,
 				Buttons = JanusGridColumnButtons.NewEditButton | JanusGridColumnButtons.DeleteButton },
 		};
 		public readonly List<Row> Table = new List<Row>();
@@ -157,10 +157,10 @@ namespace Example
 			Table.AddRange(sorted);
 		}
 
-		/// <summary>The grid in a window of its own.</summary>
+		/// <summary>The grid in a window of its own, wide enough for every column: Mono's DataGrid does not move its cells sideways.</summary>
 		public Form CreateForm()
 		{
-			Form form = new Form { Text = "grid", ClientSize = new System.Drawing.Size(1000, 420) };
+			Form form = new Form { Text = "grid", ClientSize = new System.Drawing.Size(1250, 420) };
 			form.Controls.Add(Grid);
 			return form;
 		}
