@@ -241,6 +241,36 @@ namespace Tests
 			Assert.Equal(new[] { "name" }, Export(reloaded).SelectNodes("//RelationDescription/Attribute/@name").Cast<XmlNode>().Select(a => a.Value));
 		}
 
+		private static void AddAndDeleteAge(Form editor, TreeNode owner)
+		{
+			SelectAndChoose(editor, Child(Child(ModelNode(editor, "Person"), "[Attributes]"), "age"), owner, 0);
+			Assert.Equal(new[] { "Attribute [age]" }, owner.Nodes.Cast<TreeNode>().Select(n => n.Text));
+			SelectAndChoose(editor, ModelNode(editor, "Person"), owner.Nodes[0], 3);
+			Assert.Equal(new[] { "Attributes [all]" }, owner.Nodes.Cast<TreeNode>().Select(n => n.Text));
+		}
+
+		[Fact]
+		public void DeletingTheLastAttributeExportsAllAgain()
+		{
+			string xml;
+			TreeView descriptions = null;
+			Assert.True(Show("export", null, Language.uk, out xml,
+				Editor(editor => {
+					descriptions = Find<TreeView>(editor, "descriptionTree");
+					AddExtent(editor, "Person");
+					AddAndDeleteAge(editor, descriptions.Nodes[0].Nodes[0]);
+					SelectAndChoose(editor, ModelNode(editor, "Person").Nodes[0], descriptions.Nodes[0], 1);
+				}),
+				("ObjectDescriptionPropsForm", dialog => Confirm(dialog, "tbObjectId", "anna")),
+				Editor(editor => {
+					AddAndDeleteAge(editor, descriptions.Nodes[0].Nodes[1]);
+					Find<Button>(editor, "btnOk").PerformClick();
+				})));
+			foreach (string owner in new[] { "ExtentDescription", "ObjectDescription" })
+				Assert.Equal(new[] { "name", "age", "salary" },
+					Export(xml).SelectNodes("/XmlDescription/" + owner + "/Attribute/@name").Cast<XmlNode>().Select(a => a.Value));
+		}
+
 		[Fact]
 		public void RefusedObjectIdLeavesTheEarlierOne()
 		{

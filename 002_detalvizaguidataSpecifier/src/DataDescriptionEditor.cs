@@ -2019,8 +2019,9 @@ namespace de.talviza.gui.dataSpecifier
 				descTreeNode.Remove();
 				if (singleAttrDesc && !(previousTag is AttributeDescription))
 				{
-					// recreate all attributes description
+					// recreate the all attributes node and the owner's description for every attribute
 					addAllAttributes(theNode);
+					createAttributeDescriptionsForClass(theNode.Tag);
 				}
 			}
 			else if (tag is RelationDescription)
