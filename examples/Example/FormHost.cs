@@ -16,6 +16,10 @@ namespace Example
 		public static void RunForm(Server server, ClientInfoImpl client, string xmlFile, string oid)
 		{
 			IPDObject obj = server.getPDClass().ptr(oid, client);
+			if (obj == null) {
+				Console.WriteLine("there is no object " + oid);
+				return;
+			}
 			string applicationDir = Path.GetDirectoryName(Path.GetFullPath(xmlFile));
 			new JForm(applicationDir, File.ReadAllText(xmlFile), server, obj).show();
 			foreach (string attribute in server.getAttributes(obj.getId(), 0))

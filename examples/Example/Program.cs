@@ -29,7 +29,11 @@ namespace Example
 					ProxyHost.RunClient(Arg(args, 1, "1:1"), Arg(args, 2, "age"), Arg(args, 3, "42"));
 					return 0;
 				case "operations":
-					ProxyHost.RunOperations(server, server.getPDClass().ptr(Arg(args, 1, "1:1"), client));
+					IPDObject person = server.getPDClass().ptr(Arg(args, 1, "1:1"), client);
+					if (person == null)
+						Console.WriteLine("there is no object " + Arg(args, 1, "1:1"));
+					else
+						ProxyHost.RunOperations(server, person);
 					return 0;
 				case "form":
 					FormHost.RunForm(server, client, Arg(args, 2, "person-form.xml"), Arg(args, 1, "1:1"));
