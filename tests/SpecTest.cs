@@ -266,9 +266,10 @@ namespace Tests
 					AddAndDeleteAge(editor, descriptions.Nodes[0].Nodes[1]);
 					Find<Button>(editor, "btnOk").PerformClick();
 				})));
+			XmlDocument doc = Export(xml);
 			foreach (string owner in new[] { "ExtentDescription", "ObjectDescription" })
 				Assert.Equal(new[] { "name", "age", "salary" },
-					Export(xml).SelectNodes("/XmlDescription/" + owner + "/Attribute/@name").Cast<XmlNode>().Select(a => a.Value));
+					doc.SelectNodes("/XmlDescription/" + owner + "/Attribute/@name").Cast<XmlNode>().Select(a => a.Value));
 		}
 
 		[Fact]

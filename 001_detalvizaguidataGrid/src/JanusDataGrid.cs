@@ -78,7 +78,10 @@ namespace de.talviza.gui.dataGrid {
 		{
 			if (VertScrollBar != null)
 			{
+				// The caller reloads the data, so the value change asks for no rows of its own.
+				VertScrollBar.ValueChanged -= new EventHandler(handleVertScrollBarValueChanged);
 				VertScrollBar.Value = row;
+				VertScrollBar.ValueChanged += new EventHandler(handleVertScrollBarValueChanged);
 				if (janusGrid.DataTable.Rows.Count > 0)
 					GridVScrolled(VertScrollBar, new ScrollEventArgs(ScrollEventType.ThumbPosition, row));
 			}
