@@ -59,6 +59,18 @@ namespace Tests
 			Assert.Equal("Anna", Cell(0, "owner"));
 			Assert.Equal("Sales", Cell(0, "group"));
 
+			// Keys onto a row past the filled window, also one that Mono leaves partly visible
+			// below the view: the row is loaded and passing over it writes nothing.
+			EditCell(0, 2);
+			EditCell(70, 2);
+			Assert.Equal(host.Table[70].Values[2], Cell(70, "name"));
+			int row = host.Grid.LastFilledRow + 1;
+			EditCell(row - 1, 8);
+			EditCell(row, 8);
+			EditCell(row + 1, 8);
+			Assert.Equal(host.Table[row].Values[8], Cell(row, "status"));
+			Assert.Empty(host.Pending);
+
 			// Row 250 lies beyond the filled window until the grid shows it.
 			Assert.Equal("", Cell(250, "name"));
 			string output = Helpers.ConsoleOutput(() => host.Grid.selectRow(250));

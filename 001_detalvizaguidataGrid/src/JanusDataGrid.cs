@@ -279,10 +279,13 @@ namespace de.talviza.gui.dataGrid {
 			if (!vertScrollBarBoxMoving)
 			{
 				int firstVisRow = getFirstVisibleRow();
+				// Mono's keys can make the partly visible row below the view current; it then
+				// counts as visible.
+				int visRowCount = getMaxVisibleRowCount() + (CurrentRowIndex == firstVisRow + getMaxVisibleRowCount() ? 1 : 0);
 				// Data is reloaded only when the visible window leaves
 				// FirstFilledRow..LastFilledRow, e.g. first row 50 with 20 visible reaches 69,
 				// past a filled range ending at 60.
-				if (firstVisRow < janusGrid.FirstFilledRow || firstVisRow + getMaxVisibleRowCount() - 1 > janusGrid.LastFilledRow)
+				if (firstVisRow < janusGrid.FirstFilledRow || firstVisRow + visRowCount - 1 > janusGrid.LastFilledRow)
 					janusGrid.updateGridData();
 				else
 				{

@@ -47,6 +47,8 @@ namespace de.talviza.gui.dataGrid
         {
             // Proxy function for protected Abort(int rownum);
             this.Abort(rownum);
+            // The aborted edit is over, so a later Commit writes nothing back.
+            this.isEditing = false;
         }
 
         public void nextColumnSortDirection()

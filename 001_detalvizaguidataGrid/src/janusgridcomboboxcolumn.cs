@@ -198,7 +198,7 @@ namespace de.talviza.gui.dataGrid
         }
 
         /// <summary>
-        /// Hides the ComboBox but leaves isEditing unchanged.
+        /// Hides the ComboBox; abort() also ends the edit.
         /// </summary>
         protected override void Abort(int rowNum)
         {
