@@ -98,6 +98,9 @@ namespace Tests
 			int invalidRow;
 			Assert.False(host.Grid.applyGridData(out invalidRow));
 			Assert.Equal(2, invalidRow);
+			// A reload keeps the marks of the rows that the host still holds.
+			host.Grid.updateGridData();
+			Assert.Contains(2, host.Grid.InvalidRowsIds.ToArray());
 
 			// Abort through the context menu restores the row.
 			host.Grid.JanusGridEventHandler.handleContextMenuAbort(null, EventArgs.Empty);
@@ -108,6 +111,7 @@ namespace Tests
 			host.Grid.DataTable.Rows[2]["weight"] = new JanusGridTextBoxColumn.Data("2.5");
 			dataGrid.adaptSelectionBackColor(2);
 			Assert.Equal(Color.Yellow, dataGrid.TableStyles[0].SelectionBackColor);
+			host.Grid.updateGridData();
 			Assert.True(host.Grid.getJanusGridActionEnabled(JanusGridActionId.IdActionApply));
 			host.Grid.JanusGridEventHandler.handleContextMenuApply(null, EventArgs.Empty);
 			Assert.Equal("2.5", host.Table[2].Values[3]);

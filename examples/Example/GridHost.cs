@@ -191,8 +191,12 @@ namespace Example
 		public void handleGridComponentNeedsData(int firstRow, int lastRow)
 		{
 			Console.WriteLine("handleGridComponentNeedsData " + firstRow + ".." + lastRow);
-			for (int i = Math.Max(firstRow, 0); i <= lastRow && i < Table.Count; i++)
+			for (int i = Math.Max(firstRow, 0); i <= lastRow && i < Table.Count; i++) {
 				Grid.updateGridDataRow(i);
+				// The grid drops its row marks on a reload; pending rows keep theirs, refused ones as invalid.
+				if (Pending.ContainsKey(i))
+					Grid.setGridDataRowStatus(i, InvalidRows.Contains(i) ? DataRowStatus.InvalidValues : DataRowStatus.Changed);
+			}
 		}
 
 		public IJanusGridDataRow getJanusGridDataRow(int rowIndex)
