@@ -281,7 +281,9 @@ namespace de.talviza.gui.dataGrid {
 				int firstVisRow = getFirstVisibleRow();
 				// Mono's keys can make the partly visible row below the view current; it then
 				// counts as visible.
-				int visRowCount = getMaxVisibleRowCount() + (CurrentRowIndex == firstVisRow + getMaxVisibleRowCount() ? 1 : 0);
+				int visRowCount = getMaxVisibleRowCount();
+				if (CurrentRowIndex == firstVisRow + visRowCount)
+					visRowCount++;
 				// Data is reloaded only when the visible window leaves
 				// FirstFilledRow..LastFilledRow, e.g. first row 50 with 20 visible reaches 69,
 				// past a filled range ending at 60.
