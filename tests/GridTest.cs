@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using de.talviza.gui.dataGrid;
 using Example;
@@ -116,6 +117,15 @@ namespace Tests
 			host.Grid.JanusGridEventHandler.handleContextMenuApply(null, EventArgs.Empty);
 			Assert.Equal("2.5", host.Table[2].Values[3]);
 			Assert.Empty(host.Pending);
+
+			// Text typed and aborted, as Mono's DataGrid aborts it on Escape, reaches nothing.
+			EditCell(2, 2);
+			DataGridColumnStyle name = dataGrid.TableStyles[0].GridColumnStyles[2];
+			((DataGridTextBoxColumn)name).TextBox.Text = "xyz";
+			typeof(DataGridColumnStyle).GetMethod("Abort", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(name, new object[] { 2 });
+			EditCell(2, 3);
+			Assert.Empty(host.Pending);
+			Assert.Empty(host.Grid.ChangedRowsIds);
 		}
 
 		private void EditCell(int row, int styleIndex)

@@ -240,6 +240,14 @@ namespace de.talviza.gui.dataGrid
             return true;
         }
 
+        protected override void Abort(int rowNum)
+        {
+            log.Debug("L1: Abort(" + rowNum.ToString() + ")");
+            base.Abort(rowNum);
+            this.isEditing = false;
+            if (this.overwriteableReadonly) this.overwriteButton.Hide();
+        }
+
 
         /// <summary>
         /// handles clicking the overwrite button
