@@ -122,10 +122,26 @@ namespace Tests
 			EditCell(2, 2);
 			DataGridColumnStyle name = dataGrid.TableStyles[0].GridColumnStyles[2];
 			((DataGridTextBoxColumn)name).TextBox.Text = "xyz";
-			typeof(DataGridColumnStyle).GetMethod("Abort", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(name, new object[] { 2 });
+			Abort(name, 2);
+			EditCell(2, 9);
+			Helpers.All(dataGrid).OfType<ComboBox>().Single(b => b.Visible).Text = "blue";
+			Abort(dataGrid.TableStyles[0].GridColumnStyles[9], 2);
+			EditCell(2, 7);
+			Abort(dataGrid.TableStyles[0].GridColumnStyles[7], 2);
+			Assert.DoesNotContain(Helpers.All(dataGrid).OfType<de.talviza.gui.controls.FlatButton>(), b => b.Visible);
 			EditCell(2, 3);
 			Assert.Empty(host.Pending);
 			Assert.Empty(host.Grid.ChangedRowsIds);
+
+			// Focus leaving the grid commits the typed text.
+			((DataGridTextBoxColumn)dataGrid.TableStyles[0].GridColumnStyles[3]).TextBox.Text = "3";
+			typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dataGrid, new object[] { EventArgs.Empty });
+			Assert.Equal("3", host.Pending[2].Values[3]);
+		}
+
+		private static void Abort(DataGridColumnStyle column, int row)
+		{
+			typeof(DataGridColumnStyle).GetMethod("Abort", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(column, new object[] { row });
 		}
 
 		private void EditCell(int row, int styleIndex)

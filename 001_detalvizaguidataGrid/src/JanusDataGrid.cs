@@ -174,7 +174,7 @@ namespace de.talviza.gui.dataGrid {
 			Graphics g = evtArgs.Graphics;
 
 			Size borderSize = SystemInformation.Border3DSize;
-			SolidBrush backBrush = new SolidBrush(SystemColors.Control);
+			Brush backBrush = SystemBrushes.Control;
 			int leftOffset = borderSize.Width + TableStyles[0].RowHeaderWidth;
 
 			int horScrollPos = HScrollPosition;
@@ -349,10 +349,10 @@ namespace de.talviza.gui.dataGrid {
 		private void handleLeave(object sender, EventArgs e)
 		{
 			// RowNumber and ColumnNumber are -1 without a current cell; otherwise the pending edit
-			// is ended before focus leaves.
+			// is committed before focus leaves.
 			if (CurrentCell.RowNumber >= 0 && CurrentCell.ColumnNumber >= 0)
 				EndEdit(TableStyles[0].GridColumnStyles[CurrentCell.ColumnNumber], 
-					CurrentCell.RowNumber, true);
+					CurrentCell.RowNumber, false);
 		}
 
 	}
@@ -430,7 +430,7 @@ namespace de.talviza.gui.dataGrid {
 				}
 				if (dotnetCOM_key == null) return -1;
 
-				dataGrid_key = talviza_key.OpenSubKey("DataGrid", true);
+				dataGrid_key = dotnetCOM_key.OpenSubKey("DataGrid", true);
 				if (dataGrid_key == null)
 				{
 					dataGrid_key = dotnetCOM_key.CreateSubKey("DataGrid");
@@ -457,8 +457,8 @@ namespace de.talviza.gui.dataGrid {
 				currentCount = currentCount + amount;
 
 				// At zero or below, the version key is removed and each parent key is deleted
-				// bottom-up once it is empty; clearing the references keeps finally from closing
-				// deleted keys.
+				// bottom-up once it is empty; a deleted key is closed at once and its reference cleared,
+				// so finally does not close it again.
 				if (currentCount > 0) {
 					// die neue Referenzvariable speichern
 					version_key.SetValue("ReferenceCounter", currentCount);
@@ -467,20 +467,24 @@ namespace de.talviza.gui.dataGrid {
 					// diese Modul Version wird von keinem anderen Projekt mehr benutzt
 					version_key.DeleteValue("ReferenceCounter");
 					dataGrid_key.DeleteSubKey(version);
+					version_key.Close();
 					version_key = null;
 
 					if (dataGrid_key.SubKeyCount == 0) {
 						dotnetCOM_key.DeleteSubKey("DataGrid");
+						dataGrid_key.Close();
 						dataGrid_key = null;
 					}
 
 					if (dotnetCOM_key.SubKeyCount == 0) {
 						talviza_key.DeleteSubKey("DotnetCOMWrapper");
+						dotnetCOM_key.Close();
 						dotnetCOM_key = null;
 					}
 
 					if (talviza_key.SubKeyCount == 0 && talviza_key.ValueCount == 0) {
 						hklm.DeleteSubKey("talviza software AG");
+						talviza_key.Close();
 						talviza_key = null;
 					}
 				}

@@ -467,7 +467,7 @@ namespace de.talviza.gui.dataGrid
 
 		/// <summary>
 		/// Turns a width in characters into pixels using the average width of the 52 Latin letters
-		/// in the grid font. The Graphics object is created on every call.
+		/// in the grid font. The Graphics object is created on every call and disposed.
 		/// </summary>
 		private int convertCharWidthToPixel(int width)
 		{
@@ -476,6 +476,7 @@ namespace de.talviza.gui.dataGrid
 			Graphics gDataGrid = Graphics.FromHwnd(this.dataGrid.Handle);
 			float avgCharWidth = gDataGrid.MeasureString(
 				"abcdefghijklmnopqrstunvxyzABCDEFGHIJKLMNOPQRSTUVWXYZ", this.dataGrid.Font).Width / 52; 
+			gDataGrid.Dispose();
 
 			// calculate the new width
 			return (int)(width * avgCharWidth);
@@ -1112,6 +1113,7 @@ namespace de.talviza.gui.dataGrid
 				Graphics gDataGrid = Graphics.FromHwnd(this.dataGrid.Handle);
 				float avgCharWidth = gDataGrid.MeasureString(
 					"abcdefghijklmnopqrstunvxyzABCDEFGHIJKLMNOPQRSTUVWXYZ", this.dataGrid.Font).Width / 52; 
+				gDataGrid.Dispose();
 				// Divides by the same average character width as convertCharWidthToPixel, so the
 				// two conversions match.
 				return (int)(colStyle.Width / avgCharWidth);

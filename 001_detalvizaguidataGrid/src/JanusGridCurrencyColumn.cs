@@ -416,8 +416,10 @@ namespace de.talviza.gui.dataGrid {
 
         protected override void Abort(int rowNum) {
             log.Debug("L1: JanusGridCurrencyColumn.Abort(" + rowNum.ToString() + ")");
+            isEditing = false;
             listBox.Hide();
             textBox2.Hide();
+            if (overwriteableReadonly) overwriteButton.Hide();
         }
 
         protected override int GetPreferredHeight(Graphics g, object value) {

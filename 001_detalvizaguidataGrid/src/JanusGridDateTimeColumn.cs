@@ -93,7 +93,7 @@ namespace de.talviza.gui.dataGrid {
                 // cell without a date.
                 string val = (string)GetColumnValueAtRow(this.currencyManager, rowNumber);
                 if (val != "") {
-                    this.dateTimePicker.Text = val;
+                    this.dateTimePicker.Value = DateTime.ParseExact(val, FormatString, null);
                     this.dateTimePicker.Checked = true;
                 } else {
                     this.dateTimePicker.Checked = false;

@@ -113,7 +113,7 @@ namespace de.talviza.gui.dataGrid
             // text is drawn only in the remaining width, so no text shows behind the buttons.
             if (this.isEditing && rowNum == this.rowNumber)
             {
-                SolidBrush brushFill = new SolidBrush(SystemColors.Control);
+                Brush brushFill = SystemBrushes.Control;
                 Rectangle rectFill = bounds;
 
                 rectFill.Width = this.ButtonAreaWidth;

@@ -121,7 +121,7 @@ namespace de.talviza.gui.dataGrid
             // reference column does.
             if (this.overwriteableReadonly && this.isEditing && rowNum == this.rowNumber)
             {
-                SolidBrush brushFill = new SolidBrush(SystemColors.Control);
+                Brush brushFill = SystemBrushes.Control;
                 Rectangle rectFill = bounds;
 
                 rectFill.Width = 21;

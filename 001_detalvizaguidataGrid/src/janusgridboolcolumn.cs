@@ -135,11 +135,11 @@ namespace de.talviza.gui.dataGrid
             // Invalid beats changed, and changed beats being edited. A row in several sets takes
             // the first matching colour.
             if (janusGrid.InvalidRowsIds.Contains(rowNum))
-                rowBrush = new SolidBrush(Color.Red);
+                rowBrush = Brushes.Red;
             else if (janusGrid.ChangedRowsIds.Contains(rowNum))
-                rowBrush = new SolidBrush(Color.Yellow);
+                rowBrush = Brushes.Yellow;
             else if (janusGrid.CurrentEditingRowIndex == rowNum)
-                rowBrush = new SolidBrush(Color.LightGreen);
+                rowBrush = Brushes.LightGreen;
             else
                 rowBrush = backBrush;
 

@@ -151,11 +151,11 @@ namespace de.talviza.gui.dataGrid
             {
                 // Invalid beats changed, and changed beats being edited.
                 if (janusGrid.InvalidRowsIds.Contains(rowNum))
-                    rowBrush = new SolidBrush(Color.Red);
+                    rowBrush = Brushes.Red;
                 else if (janusGrid.ChangedRowsIds.Contains(rowNum))
-                    rowBrush = new SolidBrush(Color.Yellow);
+                    rowBrush = Brushes.Yellow;
                 else if (janusGrid.CurrentEditingRowIndex == rowNum)
-                    rowBrush = new SolidBrush(Color.LightGreen);
+                    rowBrush = Brushes.LightGreen;
                 else
                     rowBrush = backBrush;
 

@@ -198,11 +198,12 @@ namespace de.talviza.gui.dataGrid
         }
 
         /// <summary>
-        /// Hides the ComboBox; abort() also ends the edit.
+        /// Ends the edit and hides the ComboBox, so leaving it writes nothing.
         /// </summary>
         protected override void Abort(int rowNum)
         {
             log.Debug("L1: JanusGridComboBoxColumn.Abort(" + rowNum.ToString() + ")");
+            isEditing = false;
             ColumnComboBox.Hide();
         }
 

@@ -58,7 +58,7 @@ namespace de.talviza.gui.controls
 			}
 			else
 			{            
-				g.FillRectangle(new SolidBrush(BackColor), 0, 0, this.ClientSize.Width, this.ClientSize.Height);
+				using (Brush brush = new SolidBrush(BackColor)) g.FillRectangle(brush, 0, 0, this.ClientSize.Width, this.ClientSize.Height);
 				drawImage(g, new Size(0, 0));
 			}
 		}
@@ -82,7 +82,7 @@ namespace de.talviza.gui.controls
 				return;
 
 			Graphics g = this.CreateGraphics();
-			g.FillRectangle(new SolidBrush(BackColor), 0, 0, this.ClientSize.Width, this.ClientSize.Height);
+			using (Brush brush = new SolidBrush(BackColor)) g.FillRectangle(brush, 0, 0, this.ClientSize.Width, this.ClientSize.Height);
 			drawImage(g, new Size(0, 0));
 			g.Dispose();
 		}
