@@ -154,18 +154,22 @@ namespace de.talviza.gui.dataSpecifier
                 else
                 {
                     // Cleanup runs bottom-up, and each parent is removed only once it is empty. A
-                    // removed key's local is set to null so the finally block does not close it.
+                    // removed key is closed at once and its local set to null, so the finally block
+                    // does not close it again.
                     dataSpecifierVersionKey.DeleteValue("ReferenceCounter");
                     dataSpecifierKey.DeleteSubKey( version );
+                    dataSpecifierVersionKey.Close();
                     dataSpecifierVersionKey = null;
                     if (dataSpecifierKey.SubKeyCount == 0)
                     {
                         dotnetCOMWrapperKey.DeleteSubKey("DataSpecifier");
+                        dataSpecifierKey.Close();
                         dataSpecifierKey = null;
                     }
                     if (dotnetCOMWrapperKey.SubKeyCount == 0)
                     {
                         talvizaKey.DeleteSubKey("DotnetCOMWrapper");
+                        dotnetCOMWrapperKey.Close();
                         dotnetCOMWrapperKey = null;
                     }
                     // The vendor key is removed only if it also holds no values, because other
@@ -173,6 +177,7 @@ namespace de.talviza.gui.dataSpecifier
                     if (talvizaKey.SubKeyCount == 0 && talvizaKey.ValueCount == 0)
                     {
                         softwareKey.DeleteSubKey("talviza software AG");
+                        talvizaKey.Close();
                         talvizaKey = null;
                     }
                 }

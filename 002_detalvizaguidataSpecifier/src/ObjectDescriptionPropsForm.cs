@@ -85,7 +85,7 @@ namespace de.talviza.gui.dataSpecifier
 
 		private void transferControlDataToModel()
 		{
-			this.objectDesc.IdObject = this.tbObjectId.Text;
+			this.objectDesc.IdObject = this.tbObjectId.Text.Trim();
 			this.objectDesc.SkipSpecifiedAttributes = this.cbSkipAttributes.Checked;
 		}
 
@@ -99,7 +99,7 @@ namespace de.talviza.gui.dataSpecifier
 			// On the first broken rule this appends one message to sError and returns false. For
 			// example "_a1" and "a_B9" pass, while "1a" and "a-b" fail.
 			string sHelp = this.tbObjectId.Text;
-			sHelp.Trim();
+			sHelp = sHelp.Trim();
 			// An empty id is rejected before the character scan.
 			if(sHelp.Length == 0)
 			{
