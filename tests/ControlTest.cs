@@ -67,6 +67,23 @@ namespace Tests
 			Assert.Equal("5.3.2024 9:7:0", Value(doc, "modified"));
 			Assert.Equal("1234.5 USD", Value(doc, "budget"));
 			Assert.Equal("", doc.SelectSingleNode("//object[@oid='3:5']/attribute[@name='hours']").InnerText);
+
+			// A property of one derived type resolves whatever the other derived types are, and an
+			// item that selects an attribute writes its value back there.
+			AttributeMapping.MappingItem item = new AttributeMapping.MappingItem("@title", "Title", "title", false);
+			item.setPropertyInfo(typeof(MappingObjectAdapter), new[] { typeof(ProjectMapping), typeof(OtherMapping) });
+			XmlDocument node = new XmlDocument();
+			node.LoadXml("<object title='Alpha'/>");
+			ProjectMapping project = new ProjectMapping();
+			item.setPropertyValue(project, node.DocumentElement);
+			Assert.Equal("Alpha", project.Title);
+			project.Title = "Beta";
+			item.setNodeValue(project, node.DocumentElement);
+			Assert.Equal("Beta", node.DocumentElement.GetAttribute("title"));
+		}
+
+		private class OtherMapping : MappingObjectAdapter
+		{
 		}
 
 		[Fact]
@@ -89,6 +106,17 @@ namespace Tests
 			Assert.NotNull(doc.SelectSingleNode("/data/object[@action='delete' and @oid='3:4' and @class='Project']"));
 			Assert.NotNull(doc.SelectSingleNode("/data/object/relation[@role='projects' and @action='disconnect']/object[@oid='3:5']"));
 			Assert.Null(doc.SelectSingleNode("/data/object/relation[not(@action)]/object[@oid='3:5']"));
+
+			// A delayed refresh redraws on the control's own thread.
+			Assert.NotEqual(IntPtr.Zero, container.Handle);
+			int redrawThread = 0;
+			container.Invalidated += (sender, e) => redrawThread = Thread.CurrentThread.ManagedThreadId;
+			container.refresh(10);
+			for (int i = 0; i < 100 && redrawThread == 0; i++) {
+				Thread.Sleep(10);
+				Application.DoEvents();
+			}
+			Assert.Equal(Thread.CurrentThread.ManagedThreadId, redrawThread);
 		}
 
 		[Fact]

@@ -87,17 +87,21 @@ namespace de.talviza.pd.janusServerProxy {
 				else  {
 					versionRegKey .DeleteValue("ReferenceCounter");
 					janusServerProxyRegKey .DeleteSubKey(version);
+					versionRegKey.Close();
 					versionRegKey=null;
 					if(janusServerProxyRegKey .SubKeyCount==0) {
 						dotnetCOMWrapperRegKey .DeleteSubKey("JanusServerProxy");
+						janusServerProxyRegKey.Close();
 						janusServerProxyRegKey=null;
 					}
 					if(dotnetCOMWrapperRegKey .SubKeyCount==0) {
 						talvizaRegKey .DeleteSubKey("DotnetCOMWrapper");
+						dotnetCOMWrapperRegKey.Close();
 						dotnetCOMWrapperRegKey=null;
 					}
 					if(talvizaRegKey .SubKeyCount==0 && talvizaRegKey .ValueCount==0)  {
 						softwareRegKey .DeleteSubKey("talviza software AG");
+						talvizaRegKey.Close();
 						talvizaRegKey=null;
 					}
 				}

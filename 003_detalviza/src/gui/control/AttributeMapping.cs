@@ -210,7 +210,7 @@ namespace de.talviza.gui.control {
 					// The child registers itself with this mapping through its constructor, so the
 					// return value is not needed here.
 					createFromXml(childNode, null, mapping);
-				} else {
+				} else if (childNode.NodeType != XmlNodeType.Comment) {
 					throw new CreateFromXmlException("XML-Error: " + childNode.Name);
 				}
 			}
@@ -1211,12 +1211,12 @@ namespace de.talviza.gui.control {
 
 			public void setNodeValue(object obj, XmlNode node) {
 				if (propertyInfos.Count > 0) {
-					XmlElement attrNode = node.SelectSingleNode(xPathExpression) as XmlElement;
+					XmlNode attrNode = node.SelectSingleNode(xPathExpression);
 					if (attrNode != null) {
-						// A read-only item is never written back; its node is only marked with
+						// A read-only item is never written back; its element is only marked with
 						// read_only="true", and that mark is added at most once.
 						if (readOnly) {
-							if (!attrNode.HasAttribute("read_only")) {
+							if (attrNode is XmlElement && !((XmlElement) attrNode).HasAttribute("read_only")) {
 								XmlAttribute readOnlyAttr = attrNode.OwnerDocument.CreateAttribute("read_only");
 								readOnlyAttr.Value = "true";
 								attrNode.Attributes.Append(readOnlyAttr);
@@ -1298,9 +1298,8 @@ namespace de.talviza.gui.control {
 
 			/// <summary>
 			/// Each candidate type (the mapping type, then every derived type) resets the list and
-			/// rebuilds the dotted path from scratch, so the path resolved on the last type in the
-			/// list wins. A path that fails on one type but resolves on a later one still counts;
-			/// only when it fails on the last type does the list end up empty and the item get
+			/// rebuilds the dotted path from scratch, and the first type on which the path resolves
+			/// wins. Only when it fails on every type does the list end up empty and the item get
 			/// rejected.
 			/// </summary>
 			public void setPropertyInfo(Type type, Type[] derivedTypes) {
@@ -1331,6 +1330,9 @@ namespace de.talviza.gui.control {
 						if (newpos < 0) {
 							break;
 						}
+					}
+					if (propertyInfos.Count > 0) {
+						break;
 					}
 				}
 				if (propertyInfos.Count == 0) {

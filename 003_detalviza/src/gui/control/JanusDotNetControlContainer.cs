@@ -28,6 +28,8 @@ namespace de.talviza.gui.control
 			InitializeComponent();
 			refreshTimer = new System.Timers.Timer();
 			refreshTimer.Elapsed += new ElapsedEventHandler(this.onRefreshTimer_Elapsed);
+			// Elapsed runs on the control's own thread, where it may redraw.
+			refreshTimer.SynchronizingObject = this;
 		}
 
 
@@ -117,6 +119,7 @@ namespace de.talviza.gui.control
 			{
 				components.Dispose ();
 			}
+			refreshTimer.Dispose ();
 
 			// sicherstellen, dass die referenzierte Default-Scripting-Site freigegeben wird
 			if (dotNetControlEventHandler != null && System.Runtime.InteropServices.Marshal.IsComObject (dotNetControlEventHandler))
@@ -213,14 +216,17 @@ namespace de.talviza.gui.control
 			if ((dotNetControlEventHandler != null) && (dotNetUserControl != null)) {
 				Cursor cursor = dotNetUserControl.Cursor;
 				dotNetUserControl.Cursor = Cursors.WaitCursor;
-				string xmlData;
-				string oidReferenceObject;
+				try {
+					string xmlData;
+					string oidReferenceObject;
 
-				dotNetControlEventHandler.setControlDataAsXml (out xmlData, out oidReferenceObject);
+					dotNetControlEventHandler.setControlDataAsXml (out xmlData, out oidReferenceObject);
 
-				dotNetUserControl.setControlDataFromXml (xmlData, ((oidReferenceObject == "")) ? null : oidReferenceObject);
-
-				dotNetUserControl.Cursor = cursor;
+					dotNetUserControl.setControlDataFromXml (xmlData, ((oidReferenceObject == "")) ? null : oidReferenceObject);
+				}
+				finally {
+					dotNetUserControl.Cursor = cursor;
+				}
 			}
 		}
 

@@ -89,17 +89,21 @@ namespace de.talviza.gui.control
 					// Referenzzähler löschen und Zweig entfernen
 					versionKey.DeleteValue ("ReferenceCounter");
 					controlKey.DeleteSubKey (version);
+					versionKey.Close ();
 					versionKey = null;
 					if (controlKey.SubKeyCount == 0) {
 						wrapperKey.DeleteSubKey ("JanusDotNetControl");
+						controlKey.Close ();
 						controlKey = null;
 					}
 					if (wrapperKey.SubKeyCount == 0) {
 						janusKey.DeleteSubKey ("DotnetCOMWrapper");
+						wrapperKey.Close ();
 						wrapperKey = null;
 					}
 					if (janusKey.SubKeyCount == 0 && janusKey.ValueCount == 0) {
 						softwareKey.DeleteSubKey ("talviza software AG");
+						janusKey.Close ();
 						janusKey = null;
 					}
 				}
