@@ -28,6 +28,8 @@ namespace Tests
 				Assert.Contains("after setAttribute: name = Benjamin", output);
 				Assert.Contains("unregisterClient", output);
 				Assert.Equal("Benjamin", server.getPDClass().ptr("1:2", client).getAttribute("name"));
+				// The published proxy stays reachable however long it is left idle.
+				Assert.Null(proxy.InitializeLifetimeService());
 			}
 			finally {
 				proxy.stop();
@@ -54,6 +56,13 @@ namespace Tests
 			Assert.ThrowsAny<Exception>(() => operations.callOperation1("UserCode.Person", "noSuchOperation", anna));
 			Assert.Throws<FormatException>(() => operations.callOperation2("UserCode.Person", "review", anna,
 				new string[] { "at ", "twenty", "1.1", "true" }, out outParams));
+
+			// An object of a class without a .NET class still comes back, and the iteration goes on.
+			server.DotNetClasses.Remove(1);
+			PDObject acme = PDMeta.Instance.PDClass.ptr("2:3", new ClientInfo(client));
+			PDIterator employees = acme.createIterator("employees", "", "age");
+			Assert.Equal("Ben", employees.first().getAttribute("name"));
+			Assert.Equal("Anna", employees.next().getAttribute("name"));
 		}
 
 		[Fact]
@@ -67,6 +76,9 @@ namespace Tests
 			Assert.Throws<CreatTransactionException>(() => pdClass.newTransaction(anna, second, anna.ClientInfo));
 			pdClass.removeLockGroup(first);
 			Assert.True(pdClass.createLock(anna, LockMode.LockAll, second, anna.ClientInfo));
+
+			// A PDMeta that was never joined to a server disposes cleanly.
+			new PDMeta().Dispose();
 		}
 
 		[Fact]

@@ -204,7 +204,7 @@ namespace de.talviza.pd.janusServerProxy {
 							outParams[cntOut++] = ((double)methodParameters[pi.Position]).ToString(doubleFormatInfo);
 						}
 						else {
-							outParams[cntOut++] = methodParameters[pi.Position].ToString();
+							outParams[cntOut++] = Convert.ToString(methodParameters[pi.Position]);
 						}
 					}
 				}

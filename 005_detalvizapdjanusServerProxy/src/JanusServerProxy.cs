@@ -55,6 +55,14 @@ namespace de.talviza.pd.janusServerProxy {
 		}
 
 		/**
+		 * Die veroeffentlichten Objekte leben, bis der Proxy beendet wird, und
+		 * laufen nicht nach der Standard-Leasezeit ab.
+		 */
+		public override object InitializeLifetimeService() {
+			return null;
+		}
+
+		/**
 		 * Registriert die Client-Verbindung. Die aufrufende .NET-Anwendung
 		 * sollte im Anschluss die Assembly mit den Anwender-J-P-O-Klassen
 		 * dynamisch laden, dies ist moeglich, da die Repository-Klassen

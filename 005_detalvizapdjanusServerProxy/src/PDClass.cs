@@ -127,6 +127,9 @@ namespace de.talviza.pd.janusServerProxy {
 			IPDObject[] outObjectsDLL;
 			int retValue=pPDClass.callOperation3(opName, inParams, out outParams, inObjectsDLL, out outObjectsDLL, async, cInfo.IClientInfo);
 			// convert IPDObject[] to .NET PDObject[]
+			if (outObjectsDLL == null) {
+				outObjectsDLL = new IPDObject[0];
+			}
 			outObjects=new PDObject[outObjectsDLL.Length];
 			for (i=0; i < outObjectsDLL.Length; i++) {
 				outObjects[i] = new PDObject(outObjectsDLL[i]);
@@ -237,6 +240,11 @@ namespace de.talviza.pd.janusServerProxy {
 			return pPDClass.getGlobalEnumConst(enumName, out values, out codes, out activeFlags, cInfo.IClientInfo);
 		}
 
+		// published by JanusServerProxy for as long as it runs
+		public override object InitializeLifetimeService() {
+			return null;
+		}
+
 		/**
 		 * Wrapper-Methode. 
 		 */
@@ -251,7 +259,7 @@ namespace de.talviza.pd.janusServerProxy {
 					Assembly userAssemlby=pdMeta.UserAssembly;
 					Type type=userAssemlby.GetType(dotNetClass);
 					if( type==null || !type.IsSubclassOf( typeof(PDObject))) {
-						return null;
+						return new PDObject(pIPDObject);
 					}
 
 					PropertyInfo pInfo=type.GetProperty("IPDObject", typeof(IPDObject));
@@ -264,7 +272,7 @@ namespace de.talviza.pd.janusServerProxy {
 			else {
 				return new PDObject(pIPDObject);
 			}
-			return null;
+			return new PDObject(pIPDObject);
 		}
 	}
 }

@@ -45,7 +45,7 @@ namespace de.talviza.pd.janusServerProxy {
 
 		private void Dispose(bool disposing)
 		{
-			if (disposing)
+			if (disposing && pdClass!=null)
 				pdClass.Dispose();
 			
 			if(pdIMeta!=null && Marshal.IsComObject(pdIMeta)) while( Marshal.ReleaseComObject(pdIMeta) > 0);
@@ -174,6 +174,11 @@ namespace de.talviza.pd.janusServerProxy {
 			}
 		}
 
+
+		// published by JanusServerProxy for as long as it runs
+		public override object InitializeLifetimeService() {
+			return null;
+		}
 
 		public static PDMeta Instance {
 			get {
