@@ -119,6 +119,19 @@ namespace Tests
 					Click(form, "OK");
 				});
 			Assert.Equal("Anne", anna.getAttribute("name"));
+
+			// With the lock held elsewhere the form shows the object, and OK writes nothing.
+			IPDClass pdClass = server.getPDClass();
+			Assert.True(pdClass.createLock(anna, LockMode.LockAll, pdClass.newLockGroup(), client));
+			ShowForm(
+				form => {
+					Field(form, "41").Text = "50";
+					Click(form, "OK");
+				},
+				messageBox => messageBox.Close(),
+				form => Click(form, "Abbrechen"));
+			Assert.Equal("41", anna.getAttribute("age"));
+			Assert.Equal(1, server.LockCount);
 		}
 
 		[Fact]
@@ -134,9 +147,9 @@ namespace Tests
 				surface.Frame.handleMouseDown(surface, new MouseEventArgs(MouseButtons.Left, 1, 141, 71, 0));
 				surface.RaiseMouseMove(new MouseEventArgs(MouseButtons.Left, 0, 201, 91, 0));
 				surface.RaiseMouseUp(new MouseEventArgs(MouseButtons.Left, 1, 201, 91, 0));
-				Assert.Equal(new Rectangle(40, 40, 163, 49), button.Bounds);
+				Assert.Equal(new Rectangle(40, 40, 167, 50), button.Bounds);
 
-				// The label (200,120 120x40) would become 19 wide, which the Resizing handler refuses.
+				// The label (200,120 120x40) would become 20 wide, which the Resizing handler refuses.
 				surface.Select(label);
 				surface.Frame.handleMouseDown(surface, new MouseEventArgs(MouseButtons.Left, 1, 321, 161, 0));
 				surface.RaiseMouseMove(new MouseEventArgs(MouseButtons.Left, 0, 221, 171, 0));

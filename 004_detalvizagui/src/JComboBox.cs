@@ -74,7 +74,6 @@ namespace de.talviza.gui
             this.netLabel.TextAlign=ContentAlignment.MiddleLeft;
 			this.netLabel.Location=this.preferredBounds.Location;
 		    this.netLabel.Size=new Size(labelWidth,this.preferredBounds.Size.Height);
-			// PDObject is null when the lock was refused, and this access then fails.
 			this.netLabel.Text=this.JForm.PDMeta.getErgname(this.PDObject.Id,this.modelAttribut);
             this.netLabel.FlatStyle=FlatStyle.System;
 

@@ -56,7 +56,7 @@ namespace de.talviza.gui
         protected override void createFromXml(System.Xml.XmlElement element)
         {        
 	        // childControls
-	        foreach (XmlElement childElement in element.ChildNodes) {
+	        foreach (XmlElement childElement in element.SelectNodes("*")) {
 	        	if ( childElement.LocalName == "LabeledTextField" ) {
 	        		LabeledTextField.createLabeledTextFieldFromXml(childElement, this);
 	        	} else if ( childElement.LocalName == "ComboBox" ) {

@@ -54,8 +54,8 @@ namespace de.talviza.gui
             //	Wenn ein anzuzeigendes Modelattrbut gesetzt wurde, wird bei der Initialisierung nach dem zugehörigen PD-Objekt gefragt.
             if(this.boundToObject)
             {
-                // The transaction copy is taken at init time; it is null if the edit lock was
-                // refused.
+                // The transaction copy is taken at init time; if the edit lock was refused, it is
+                // the original, which is only shown.
                 this.pdObject=this.JForm.BaseObject;
           	    // The subscription keeps the control pointed at the newest copy after each Apply.
           	    this.JForm.BaseObjectChanged+=new JForm.BaseObjectChangedEventHandler(this.handleJFormBaseObjectChanged);

@@ -368,6 +368,13 @@ namespace de.talviza.gui
         /// <param name="fClose"> Wenn true wird das Diaalogfenster beendet und die Daten auf den Server übertragen.</param>
         public void apply(bool fClose)
         {
+            // Without the edit lock there is no transaction copy, so nothing is taken over.
+            if(this.transObject==null)
+            {
+                MessageBox.Show("Das Objekt ist gesperrt, die Daten können nicht übernommen werden!");
+                return;
+            }
+
             //	Daten aus Eingabefeldern holen
             getControlData();
     		
@@ -385,7 +392,8 @@ namespace de.talviza.gui
             	else
             	{
     			    // Apply keeps the dialog open, so a new transaction copy is taken from the
-    			    // committed original for further edits.
+    			    // committed original for further edits; the committed copy is released.
+    			    this.transObject.Dispose();
     			    this.transObject=this.pdMeta.PDClass.newTransaction(this.realObject,this.lockGroup,this.realObject.ClientInfo);
 
                     // Bound controls listen to this event and switch to the new copy; without it
@@ -444,11 +452,12 @@ namespace de.talviza.gui
         }
 
         /// <summary>
-        /// Das Basisobjekt zzu dem Editiersperre besteht.
+        /// Das Basisobjekt zzu dem Editiersperre besteht; ohne Editiersperre das Original, das nur
+        /// angezeigt und nie geschrieben wird.
         /// </summary>
         public PDObject BaseObject
         {
-            get { return this.transObject;}
+            get { return this.transObject!=null ? this.transObject : this.realObject;}
         }
 
         /// <summary>

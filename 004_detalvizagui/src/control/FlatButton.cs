@@ -69,7 +69,7 @@ namespace de.talviza.gui.control
 				drawImage(g, new Size(-1,-1));
 				drawText(g, new Size(-1,-1));
 			} else {
-				g.FillRectangle(new SolidBrush(this.BackColor), 0, 0, ClientSize.Width, ClientSize.Height);
+				using (Brush brush = new SolidBrush(this.BackColor)) g.FillRectangle(brush, 0, 0, ClientSize.Width, ClientSize.Height);
 				drawImage(g, new Size(0,0));
 				drawText(g, new Size(-1,-1));
 			}
@@ -98,7 +98,7 @@ namespace de.talviza.gui.control
 			}
 			
 			Graphics g = this.CreateGraphics();
-			g.FillRectangle(new SolidBrush(this.BackColor), 0, 0, ClientSize.Width, ClientSize.Height);
+			using (Brush brush = new SolidBrush(this.BackColor)) g.FillRectangle(brush, 0, 0, ClientSize.Width, ClientSize.Height);
 			drawImage(g, new Size(0,0)); 
 			drawText(g, new Size(-1,-1));
 			g.Dispose();
@@ -219,6 +219,7 @@ namespace de.talviza.gui.control
 			RectangleF sundersLayoutArea = new RectangleF (xOffset+offset.Width, yOffset+offset.Height, stringSize.Width, stringSize.Height);
 			g.DrawString(this.Text, this.Font, brush, sundersLayoutArea, sf);
 			brush.Dispose();
+			sf.Dispose();
 		}
 	}
 }

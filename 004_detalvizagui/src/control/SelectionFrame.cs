@@ -507,6 +507,7 @@ namespace de.talviza.gui.control
 				SolidBrush sbSelectionFrameColor = new SolidBrush(selectionFrameColor);
 				Rectangle[] szSelectionRects = createSelectionRectangles();
 				g.FillRectangles(sbSelectionFrameColor, szSelectionRects);
+				sbSelectionFrameColor.Dispose();
 			}
 		}
 		
@@ -540,6 +541,7 @@ namespace de.talviza.gui.control
 			// compute new region to invalidate
 			rOld.Union( new System.Drawing.Rectangle(position, size) );
 			control.Invalidate(rOld);
+			rOld.Dispose();
 			
 			// raise event OnResized
 			if(OnResized != null)
@@ -586,11 +588,11 @@ namespace de.talviza.gui.control
 					case Resizepad.WPad  : rubberBandFrameMouseOffset = new System.Drawing.Size(objectPosition.X - x, 0); break;
 					case Resizepad.NWPad : rubberBandFrameMouseOffset = new System.Drawing.Size(objectPosition.X - x, objectPosition.Y - y); break;
 					case Resizepad.NPad  : rubberBandFrameMouseOffset = new System.Drawing.Size(0, objectPosition.Y - y); break;
-					case Resizepad.NEPad : rubberBandFrameMouseOffset = new System.Drawing.Size(objectPosition.X + objectSize.Width - 1 - x, objectPosition.Y - y); break;
-					case Resizepad.EPad  : rubberBandFrameMouseOffset = new System.Drawing.Size(objectPosition.X + objectSize.Width - 1 - x, 0); break;
-					case Resizepad.SEPad : rubberBandFrameMouseOffset = new System.Drawing.Size(objectPosition.X + objectSize.Width - 1 - x, objectPosition.Y + objectSize.Height - 1 - y); break;
-					case Resizepad.SPad  : rubberBandFrameMouseOffset = new System.Drawing.Size(0, objectPosition.Y + objectSize.Height - 1 - y); break;
-					case Resizepad.SWPad : rubberBandFrameMouseOffset = new System.Drawing.Size(objectPosition.X - x, objectPosition.Y + objectSize.Height - 1 - y); break;
+					case Resizepad.NEPad : rubberBandFrameMouseOffset = new System.Drawing.Size(objectPosition.X + objectSize.Width - x, objectPosition.Y - y); break;
+					case Resizepad.EPad  : rubberBandFrameMouseOffset = new System.Drawing.Size(objectPosition.X + objectSize.Width - x, 0); break;
+					case Resizepad.SEPad : rubberBandFrameMouseOffset = new System.Drawing.Size(objectPosition.X + objectSize.Width - x, objectPosition.Y + objectSize.Height - y); break;
+					case Resizepad.SPad  : rubberBandFrameMouseOffset = new System.Drawing.Size(0, objectPosition.Y + objectSize.Height - y); break;
+					case Resizepad.SWPad : rubberBandFrameMouseOffset = new System.Drawing.Size(objectPosition.X - x, objectPosition.Y + objectSize.Height - y); break;
 				}
 			}
 		}
@@ -622,6 +624,11 @@ namespace de.talviza.gui.control
 				if(setResizeArgs.SizePossible)
 				{
 					resize(rubberBandRect);
+				}
+				else
+				{
+					// the pads erased at the start of the resize are drawn again
+					control.Invalidate(new System.Drawing.Rectangle(position, size));
 				}
 
 				// change mouse cursor to default in any case
