@@ -6,7 +6,6 @@ using System.Reflection;
 
 using log4net;
 
-using de.talviza.gui.dataGrid.unmanagedResources;
 using System.Configuration.Install;
 using System.Runtime.InteropServices;
 

@@ -116,9 +116,9 @@ namespace de.talviza.gui.dataGrid
 				return;
 			}
 			
-			DataRow dataRow = (DataRow)this.dataTable.Rows[rowIndex];
+			DataRow dataRow = this.dataTable.Rows[rowIndex];
 			IJanusGridDataRow dataRowValues = 
-				(IJanusGridDataRow)this.janusGridData.getJanusGridDataRow(rowIndex);
+				this.janusGridData.getJanusGridDataRow(rowIndex);
 			if(dataRowValues != null)
 			{
 				if(columnIndex >= dataRow.ItemArray.Length) {
@@ -709,11 +709,11 @@ namespace de.talviza.gui.dataGrid
 					(int)iInvalidRow);
 
 				IJanusGridDataRow dataRowValues = 
-					(IJanusGridDataRow)this.janusGridData.getJanusGridDataRow(
+					this.janusGridData.getJanusGridDataRow(
 					(int)iInvalidRow);
 				if(dataRowValues != null) {
 					updateGridDataRow(
-						(DataRow)dataTable.Rows[(int)iInvalidRow], 
+						dataTable.Rows[(int)iInvalidRow], 
 						(uint)iInvalidRow, dataRowValues, false);
 				}
 			}
@@ -1424,7 +1424,7 @@ namespace de.talviza.gui.dataGrid
 					if(errorInfo == null) {
 						janusGrid.currentEditingRowIndex = rowIndex;
 						janusGrid.currentEditingRow =
-							(DataRow)janusGrid.dataTable.Rows[rowIndex];
+							janusGrid.dataTable.Rows[rowIndex];
 						return true;
 					}
 					else {
@@ -1449,11 +1449,11 @@ namespace de.talviza.gui.dataGrid
 
 				if(rowNumber < janusGrid.dataTable.Rows.Count) {
 					IJanusGridDataRow dataRowValues = 
-						(IJanusGridDataRow)janusGrid.janusGridData.getJanusGridDataRow(rowNumber);
+						janusGrid.janusGridData.getJanusGridDataRow(rowNumber);
 					
 					if(dataRowValues != null) {
 						janusGrid.updateGridDataRow(
-							(DataRow)janusGrid.dataTable.Rows[rowNumber], 
+							janusGrid.dataTable.Rows[rowNumber], 
 							(uint)rowNumber, dataRowValues, true);
 					}
 				}

@@ -152,7 +152,7 @@ namespace de.talviza.gui.dataGrid {
         private const int ADITIONAL_COL_WIDTH = 50;
 
         private ComboBox listBox;
-        private DataGridTextBox textBox2;
+        private DataGridTextBox amountTextBox;
         private CurrencyManager currencyManager;
         private readonly bool overwriteableReadonly;
         private bool overwritten;
@@ -173,9 +173,9 @@ namespace de.talviza.gui.dataGrid {
             listBox.BindingContext = new BindingContext();
             listBox.SelectedIndexChanged += new EventHandler(handleListBoxSelectionChanged);
 
-            textBox2 = new DataGridTextBox();
-            textBox2.Visible = false;
-            textBox2.AutoSize = false;
+            amountTextBox = new DataGridTextBox();
+            amountTextBox.Visible = false;
+            amountTextBox.AutoSize = false;
 
             // Create Overwrite Button
             if (overwriteableReadonly) {
@@ -217,16 +217,13 @@ namespace de.talviza.gui.dataGrid {
                 }
 
                 CurrencyData transferData = GetColumnValueAtRow(this.currencyManager, this.rowNumber) as CurrencyData;
-                if (this.textBox2.Text == currencyData.CurrencyValue)
-                    this.textBox2.Text = transferData.CurrencyValue.ToString();
+                if (this.amountTextBox.Text == currencyData.CurrencyValue)
+                    this.amountTextBox.Text = transferData.CurrencyValue.ToString();
             }
         }
 
         protected override void Edit(CurrencyManager source, int rowNum, Rectangle bounds, bool readOnly, string instantText, bool cellIsVisible) {
             log.Debug("L1: Edit(CurrenyManager, " + rowNum.ToString() + ", " + bounds.ToString() + ", " + readOnly.ToString() + ", instantText, " + cellIsVisible.ToString() + ")");
-
-            // Local constant with the same value; it hides the field of the same name.
-            const int ADITIONAL_COL_WIDTH = 50;
 
             // Hack for DataGridView bug
             // see here: http://support.microsoft.com/kb/913736/de
@@ -281,15 +278,15 @@ namespace de.talviza.gui.dataGrid {
             rowNumber = rowNum;
             currencyManager = source;
 
-            textBox2.BorderStyle = BorderStyle.None;
-            textBox2.Parent = TextBox.Parent;
-            textBox2.Location = new Point(bounds.Location.X + 1, bounds.Location.Y + 2);
+            amountTextBox.BorderStyle = BorderStyle.None;
+            amountTextBox.Parent = TextBox.Parent;
+            amountTextBox.Location = new Point(bounds.Location.X + 1, bounds.Location.Y + 2);
             // The amount box fills the cell except for the drop-down, the gap and a one-pixel
             // border: in a 120-wide cell it is 67 pixels.
-            textBox2.Size = new Size(bounds.Width - LIST_BOX_WIDTH - DISTANCE - 1, bounds.Height - 2);
-            textBox2.Text = currencyData != null ? currencyData.CurrencyValue.ToString() : "";
-            textBox2.TextAlign = Alignment;
-            // Clears and hides the grid's own text box, so only textBox2 and the drop-down show
+            amountTextBox.Size = new Size(bounds.Width - LIST_BOX_WIDTH - DISTANCE - 1, bounds.Height - 2);
+            amountTextBox.Text = currencyData != null ? currencyData.CurrencyValue.ToString() : "";
+            amountTextBox.TextAlign = Alignment;
+            // Clears and hides the grid's own text box, so only amountTextBox and the drop-down show
             // the value.
             TextBox.Text = "";
             TextBox.Refresh();
@@ -316,14 +313,14 @@ namespace de.talviza.gui.dataGrid {
             // Set while the change handler is detached, so positioning the selection does not
             // trigger a row update.
             listBox.SelectedIndex = currIndex;
-            listBox.Location = new Point(textBox2.Location.X + textBox2.Size.Width + DISTANCE, bounds.Location.Y - 1);
+            listBox.Location = new Point(amountTextBox.Location.X + amountTextBox.Size.Width + DISTANCE, bounds.Location.Y - 1);
             listBox.Size = new Size(LIST_BOX_WIDTH, bounds.Height);
 
             if (overwriteableReadonly) {
                 // Moves the amount box and drop-down left by 21 pixels to make room for the button
                 // at the right edge of the cell.
-                textBox2.Size = new Size(textBox2.Size.Width - 21, textBox2.Size.Height);
-                textBox2.ReadOnly = readOnly;
+                amountTextBox.Size = new Size(amountTextBox.Size.Width - 21, amountTextBox.Size.Height);
+                amountTextBox.ReadOnly = readOnly;
 
                 listBox.Location = new Point(listBox.Location.X - 21, listBox.Location.Y);
 
@@ -334,12 +331,12 @@ namespace de.talviza.gui.dataGrid {
                 overwriteButton.Visible = true;
                 overwriteButton.ToggleButtonChecked = overwritten;
             }
-            textBox2.SetDataGrid(this.DataGridTableStyle.DataGrid);
-            textBox2.Visible = true;
+            amountTextBox.SetDataGrid(this.DataGridTableStyle.DataGrid);
+            amountTextBox.Visible = true;
 
-            textBox2.BringToFront();
+            amountTextBox.BringToFront();
             listBox.BringToFront();
-            textBox2.Focus();
+            amountTextBox.Focus();
 
             // Restore event handler
             listBox.SelectedIndexChanged += new EventHandler(handleListBoxSelectionChanged);
@@ -356,7 +353,7 @@ namespace de.talviza.gui.dataGrid {
             isEditing = false;
             if (overwriteableReadonly) overwriteButton.Hide();
             listBox.Hide();
-            textBox2.Hide();
+            amountTextBox.Hide();
 
             // Check, if
             //  - overwritten state has changed
@@ -368,19 +365,19 @@ namespace de.talviza.gui.dataGrid {
             if (val is CurrencyData) {
                 CurrencyData currencyData = (CurrencyData)val;
                 // Nothing changed, including the override state, so the cell is not written.
-                if (overwriteableReadonly && currencyData.CurrencyValue == textBox2.Text && currencyData.CurrencyName == newlySelected.Name && overwritten == currencyData.Overwritten) return true;
+                if (overwriteableReadonly && currencyData.CurrencyValue == amountTextBox.Text && currencyData.CurrencyName == newlySelected.Name && overwritten == currencyData.Overwritten) return true;
                 // Without override support, only the amount and currency are compared.
-                if (!overwriteableReadonly && currencyData.CurrencyValue == textBox2.Text && currencyData.CurrencyName == newlySelected.Name) return true;
+                if (!overwriteableReadonly && currencyData.CurrencyValue == amountTextBox.Text && currencyData.CurrencyName == newlySelected.Name) return true;
             }
-            else if (val is System.DBNull && textBox2.Text == "") return true;
+            else if (val is System.DBNull && amountTextBox.Text == "") return true;
 
             if (overwriteableReadonly) {
                 // Records the chosen override state with the value, so the override button choice
                 // is kept with the cell.
-                SetColumnValueAtRow(dataSource, rowNum, new CurrencyData(janusGrid, this.columnIndex, (uint)rowNum, textBox2.Text, newlySelected.Name, overwritten ? CurrencyData.OverwriteStatusT.Overwritten : CurrencyData.OverwriteStatusT.NotOverwritten));
+                SetColumnValueAtRow(dataSource, rowNum, new CurrencyData(janusGrid, this.columnIndex, (uint)rowNum, amountTextBox.Text, newlySelected.Name, overwritten ? CurrencyData.OverwriteStatusT.Overwritten : CurrencyData.OverwriteStatusT.NotOverwritten));
             }
             else {
-                SetColumnValueAtRow(dataSource, rowNum, new CurrencyData(textBox2.Text, newlySelected.Name));
+                SetColumnValueAtRow(dataSource, rowNum, new CurrencyData(amountTextBox.Text, newlySelected.Name));
             }
             return true;
         }
@@ -393,7 +390,7 @@ namespace de.talviza.gui.dataGrid {
             // Toggles manual override; the amount box is editable only while overridden.
             overwritten = !overwritten;
 
-            textBox2.ReadOnly = !overwritten;
+            amountTextBox.ReadOnly = !overwritten;
 
             if (!overwritten) {
                 // Revert textBox's and value's content to previous state (which was originally displayed)
@@ -408,7 +405,7 @@ namespace de.talviza.gui.dataGrid {
                     // Apply displayed value again because the real value has been updated with the above statement
                     int lastIndexOfBlank = TextBox.Text.LastIndexOf(' ');
                     if (lastIndexOfBlank >= 0) {
-                        textBox2.Text = TextBox.Text.Substring(0, lastIndexOfBlank);
+                        amountTextBox.Text = TextBox.Text.Substring(0, lastIndexOfBlank);
                     }
                 }
             }
@@ -418,7 +415,7 @@ namespace de.talviza.gui.dataGrid {
             log.Debug("L1: JanusGridCurrencyColumn.Abort(" + rowNum.ToString() + ")");
             isEditing = false;
             listBox.Hide();
-            textBox2.Hide();
+            amountTextBox.Hide();
             if (overwriteableReadonly) overwriteButton.Hide();
         }
 
@@ -429,7 +426,7 @@ namespace de.talviza.gui.dataGrid {
 
         protected override int GetMinimumHeight() {
             log.Debug("L9: JanusGridCurrencyColumn.GetMinimumHeight()");
-            return textBox2.Height;
+            return amountTextBox.Height;
         }
 
         /// <summary>

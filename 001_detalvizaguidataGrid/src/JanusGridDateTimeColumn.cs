@@ -204,7 +204,7 @@ namespace de.talviza.gui.dataGrid {
 
             protected override bool ProcessKeyMessage(ref Message m) {
                 // The low 16 bits of WParam hold the key code.
-                Keys keys = (Keys)(int)((long)m.WParam & (long)65535);
+                Keys keys = (Keys)(int)((long)m.WParam & 65535);
 
                 if (keys == Keys.Right || keys == Keys.Left) {
                     // Arrow keys go straight to the picker to move between date fields, instead of
@@ -219,8 +219,7 @@ namespace de.talviza.gui.dataGrid {
             }
 
             protected override bool IsInputKey(Keys keyData) {
-                bool res = base.IsInputKey(keyData);
-                return res;
+                return base.IsInputKey(keyData);
             }
         }
     }
