@@ -333,10 +333,9 @@ namespace de.talviza.gui.dataGrid
 				// indices differ from the column indices after it.
 				DataGridColumnStyle column = 
 					dataGrid.TableStyles[0].GridColumnStyles[columnInfo.getColumnName()];
-				// This flag comes from isColumnOverwriteable, not from isColumnReadonly.
 				// Overwriteable columns get Data objects that carry the column, the row and an
 				// Unknown overwrite status, while all other columns get plain text Data.
-				bool readOnly = columnInfo.isColumnOverwriteable();
+				bool overwriteable = columnInfo.isColumnOverwriteable();
 				// check if the data row contains a value for the current column
 				bool valueIsSet = dataRowData.isValueSet(colIndex);
 				// A value that is not set leaves the cell empty; the cases below write set values.
@@ -359,7 +358,7 @@ namespace de.talviza.gui.dataGrid
 						if(valueIsSet) {
 							int i;
 							dataRowData.getIntegerValue(colIndex, out i);
-							dataRow[columnInfo.getColumnName()] = readOnly ? new JanusGridTextBoxColumn.Data(this, (uint)colIndex, rowIndex, i.ToString(),
+							dataRow[columnInfo.getColumnName()] = overwriteable ? new JanusGridTextBoxColumn.Data(this, (uint)colIndex, rowIndex, i.ToString(),
                                 JanusGridTextBoxColumn.Data.OverwriteStatusT.Unknown) : (object)new JanusGridTextBoxColumn.Data(i.ToString());
 						}
 						break;
@@ -368,7 +367,7 @@ namespace de.talviza.gui.dataGrid
 						if(valueIsSet) {
 							string s;
 							dataRowData.getStringValue(colIndex, out s);
-							dataRow[columnInfo.getColumnName()] = readOnly ? new JanusGridTextBoxColumn.Data(this, (uint)colIndex, rowIndex, s,
+							dataRow[columnInfo.getColumnName()] = overwriteable ? new JanusGridTextBoxColumn.Data(this, (uint)colIndex, rowIndex, s,
                                 JanusGridTextBoxColumn.Data.OverwriteStatusT.Unknown) : (object)new JanusGridTextBoxColumn.Data(s);
 						}
 						break;
@@ -377,7 +376,7 @@ namespace de.talviza.gui.dataGrid
 						if(valueIsSet) {
 							string d;
 							dataRowData.getDoubleValue(colIndex, out d);
-							dataRow[columnInfo.getColumnName()] = readOnly ? new JanusGridTextBoxColumn.Data(this, (uint)colIndex, rowIndex, d,
+							dataRow[columnInfo.getColumnName()] = overwriteable ? new JanusGridTextBoxColumn.Data(this, (uint)colIndex, rowIndex, d,
                                 JanusGridTextBoxColumn.Data.OverwriteStatusT.Unknown) : (object)new JanusGridTextBoxColumn.Data(d);
 						}
 						break;
@@ -416,7 +415,7 @@ namespace de.talviza.gui.dataGrid
 							if(column is JanusGridCurrencyColumn) {
 								string cV, cN;
 								dataRowData.getCurrencyValue(colIndex, out cV, out cN);
-								dataRow[columnInfo.getColumnName()] =  readOnly ? new JanusGridCurrencyColumn.CurrencyData(this, (uint)colIndex, rowIndex, cV, cN,
+								dataRow[columnInfo.getColumnName()] =  overwriteable ? new JanusGridCurrencyColumn.CurrencyData(this, (uint)colIndex, rowIndex, cV, cN,
                                     JanusGridCurrencyColumn.CurrencyData.OverwriteStatusT.Unknown) : (object)new JanusGridCurrencyColumn.CurrencyData(cV, cN);
 							}
 						}
