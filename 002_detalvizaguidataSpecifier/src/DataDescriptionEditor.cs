@@ -2206,9 +2206,9 @@ namespace de.talviza.gui.dataSpecifier
 			/// <param name="e">Event data.</param>
 			public void handleBeforeModelTreeNodeSelect(object sender, TreeViewCancelEventArgs e)
 			{
-				object TreeNodeTag = e.Node.Tag;
+				object treeNodeTag = e.Node.Tag;
 				// Create sub childs for JRelations if not created yet
-				if (TreeNodeTag is JRelation)
+				if (treeNodeTag is JRelation)
 				{
 					if (e.Node.Nodes.Count == 0)
 						dataDescriptionEditor.createRelationSubTreeNodes(e.Node);

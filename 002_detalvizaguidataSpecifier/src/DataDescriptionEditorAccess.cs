@@ -76,7 +76,7 @@ namespace de.talviza.gui.dataSpecifier
 
         public void showThread()
         {
-            // Erzeuge XmlElement aus Model-XML-Repr?sentation.
+            // Erzeuge XmlElement aus Model-XML-Repräsentation.
             // Dabei Validierung des XML-Models gegen das XML-Schema.
             XmlDocument doc = new XmlDocument();
             // Validation messages only show a message box; only XmlException aborts the load.
@@ -128,7 +128,7 @@ namespace de.talviza.gui.dataSpecifier
             {
                 this.descriptionXml = dde.ModelDescriptionXml;
 
-                // Baue String f?r Objektinitialisierung im Python-Modul
+                // Baue String für Objektinitialisierung im Python-Modul
                 string[] objectNames = dde.ObjectNames;
                 string[] objectClasses = dde.ObjectClasses;
 

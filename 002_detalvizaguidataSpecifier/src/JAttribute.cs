@@ -33,23 +33,23 @@ namespace de.talviza.gui.dataSpecifier
                 throw new CreateFromXmlException();
 
             // Fetch name of class in which the attribute is declared
-            JClass jdclass = null;
+            JClass declaringClass = null;
             xmlAttribute = (XmlAttribute)attributeList.GetNamedItem("declarationClass");
             if (xmlAttribute != null)
             {
                 string classId = xmlAttribute.Value;
-                jdclass = model.getJClass(classId);
-                if (jdclass == null)
+                declaringClass = model.getJClass(classId);
+                if (declaringClass == null)
                 {
                     // Search class node with id=xmlAttribute.Value using the id attribute type
-                    XmlNode xmlNode2 = xmlNode.OwnerDocument.GetElementById(classId);
-                    if (xmlNode2 == null)
+                    XmlNode classNode = xmlNode.OwnerDocument.GetElementById(classId);
+                    if (classNode == null)
                         throw new CreateFromXmlException();
-                    jdclass = JClass.createJClassFromXml(xmlNode2, model);
+                    declaringClass = JClass.createJClassFromXml(classNode, model);
                 }
             }
 
-            JAttribute jattribute = new JAttribute(name, aClass, jdclass);
+            JAttribute jattribute = new JAttribute(name, aClass, declaringClass);
 
             // Fetch attribute's description for entire results in German language (optional)
             xmlAttribute = (XmlAttribute)attributeList.GetNamedItem("ergName");

@@ -56,10 +56,10 @@ namespace de.talviza.gui.dataSpecifier
                 if (baseClass == null)
                 {
                     // Search class node with id=xmlAttribute.Value using the id attribute type
-                    XmlNode xmlNode2 = xmlNode.OwnerDocument.GetElementById(xmlAttribute.Value);
-                    if (xmlNode2 == null)
+                    XmlNode baseClassNode = xmlNode.OwnerDocument.GetElementById(xmlAttribute.Value);
+                    if (baseClassNode == null)
                         throw new CreateFromXmlException();
-                    baseClass = createJClassFromXml(xmlNode2, model);
+                    baseClass = createJClassFromXml(baseClassNode, model);
                 }
             }
 
@@ -81,14 +81,14 @@ namespace de.talviza.gui.dataSpecifier
                 IEnumerator enumXmlNode = xmlNode.ChildNodes.GetEnumerator();
                 while (enumXmlNode.MoveNext())
                 {
-                    XmlNode xmlNode2 = (XmlNode)enumXmlNode.Current;
-                    if (xmlNode2.LocalName == "Attribute")
+                    XmlNode childNode = (XmlNode)enumXmlNode.Current;
+                    if (childNode.LocalName == "Attribute")
                     {
-                        JAttribute.createJAttributeFromXml(xmlNode2, jclass, model);
+                        JAttribute.createJAttributeFromXml(childNode, jclass, model);
                     }
-                    else if (xmlNode2.LocalName == "Relation")
+                    else if (childNode.LocalName == "Relation")
                     {
-                        JRelation.createJRelationFromXml(xmlNode2, jclass, model);
+                        JRelation.createJRelationFromXml(childNode, jclass, model);
                     }
                     else
                     {

@@ -77,10 +77,10 @@ namespace de.talviza.gui.dataSpecifier
             if (relationClass == null)
             {
                 // Search class node with id=relClass using the id attribute type
-                XmlNode xmlNode2 = xmlNode.OwnerDocument.GetElementById(relClass);
-                if (xmlNode2 == null)
+                XmlNode classNode = xmlNode.OwnerDocument.GetElementById(relClass);
+                if (classNode == null)
                     throw new CreateFromXmlException();
-                relationClass = JClass.createJClassFromXml(xmlNode2, model);
+                relationClass = JClass.createJClassFromXml(classNode, model);
             }
 
             JRelation jrelation = new JRelation(name, aClass, relationClass, cardinality);
