@@ -706,12 +706,12 @@ namespace de.talviza.gui.control {
 						}
 					}
 					//type is now the type of the collection property
-					Type t1 = type.GetInterface("System.Collections.ICollection");
-					Type t2 = type.GetInterface("System.Collections.IList");
-					Type t3 = type.GetInterface("System.Collections.IEnumerable");
+					Type collectionInterface = type.GetInterface("System.Collections.ICollection");
+					Type listInterface = type.GetInterface("System.Collections.IList");
+					Type enumerableInterface = type.GetInterface("System.Collections.IEnumerable");
 					// The final property type must implement ICollection, IList and IEnumerable,
 					// because callers cast the result to both IList and ICollection.
-					if (t1 != null && t2 != null && t3 != null) {
+					if (collectionInterface != null && listInterface != null && enumerableInterface != null) {
 						object obj = control != null ? (object) control : parentObject;
 						for (int i = 0; i < props.Count; i++) {
 							PropertyInfo propertyInfo = props[i] as PropertyInfo;
