@@ -82,14 +82,14 @@ namespace de.talviza.gui
 			
 			// Only the exact lowercase values ok, cancel and apply give an action; anything else,
 			// including a missing attribute, means no action.
-			string tmp=element.GetAttribute("action");
-			if(tmp=="ok")
+			string actionName=element.GetAttribute("action");
+			if(actionName=="ok")
 			{
 				this.action=ActionT.Ok;
-			}else if(tmp=="cancel")
+			}else if(actionName=="cancel")
 			{
 				this.action=ActionT.Cancel;
-			}else if(tmp=="apply")
+			}else if(actionName=="apply")
 			{
 				this.action=ActionT.Apply;
 			}else{

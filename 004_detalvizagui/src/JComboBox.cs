@@ -123,11 +123,11 @@ namespace de.talviza.gui
             {
 				// The attribute type is looked up on the current base object, and its enumeration
 				// constants fill the list.
-				string tt=  this.JForm.PDMeta.getType(this.JForm.BaseObject.Id,this.modelAttribut); // Typtripel für das derzeitige Objekt lesen
+				string typeTriple=  this.JForm.PDMeta.getType(this.JForm.BaseObject.Id,this.modelAttribut); // Typtripel für das derzeitige Objekt lesen
 				string[] constants;
 				int[] typeIds,clientFlag;
 
-				this.JForm.PDMeta.PDClass.getGlobalEnumConst(tt,out constants,out typeIds,out clientFlag,this.JForm.BaseObject.ClientInfo);
+				this.JForm.PDMeta.PDClass.getGlobalEnumConst(typeTriple,out constants,out typeIds,out clientFlag,this.JForm.BaseObject.ClientInfo);
 
             	// The list is cleared first, so repeated loads after Apply do not duplicate
             	// entries.

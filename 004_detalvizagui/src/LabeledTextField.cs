@@ -77,15 +77,15 @@ namespace de.talviza.gui
             this.netTextBox.Location=new Point(this.preferredBounds.Location.X+this.labelWidth,this.preferredBounds.Location.Y);
             this.netTextBox.Size=new Size(this.preferredBounds.Size.Width-this.labelWidth,this.preferredBounds.Size.Height);
 
-			TypeFlag tf;
+			TypeFlag typeFlags;
 			
 			// The type flags are read only for editable fields; fields with the CStrValVariable
 			// flag get a yellow background.
 			if(!this.valueReadonly)
 			{
-				this.JForm.PDMeta.getTypeId(this.JForm.BaseObject.Id,this.modelAttribut,out tf);
+				this.JForm.PDMeta.getTypeId(this.JForm.BaseObject.Id,this.modelAttribut,out typeFlags);
 
-				if((tf & TypeFlag.CStrValVariable)!=0)
+				if((typeFlags & TypeFlag.CStrValVariable)!=0)
 					netTextBox.BackColor=Color.FromArgb(255,255,100);
 			}
 

@@ -259,15 +259,15 @@ namespace de.talviza.gui
             //	den XML-Speicher laden
             XmlDocument xmldoc = new XmlDocument();
             System.IO.TextReader xmlStream=new StringReader(xmlDesc);
-            XmlTextReader reader1=new System.Xml.XmlTextReader(xmlStream);
+            XmlTextReader textReader=new System.Xml.XmlTextReader(xmlStream);
             // With the resolver set to null, no external entities or DTDs are fetched while the
             // description is read.
-            reader1.XmlResolver=null;
-            System.Xml.XmlValidatingReader reader2=new XmlValidatingReader(reader1);
-            reader2.XmlResolver=null;
+            textReader.XmlResolver=null;
+            System.Xml.XmlValidatingReader validatingReader=new XmlValidatingReader(textReader);
+            validatingReader.XmlResolver=null;
 
-            xmldoc.Load(reader2);
-            reader1.Close();
+            xmldoc.Load(validatingReader);
+            textReader.Close();
 
         	//	das Dokumentelement
             XmlElement docElement = xmldoc.DocumentElement;
