@@ -256,15 +256,15 @@ namespace de.talviza.pd.janusServerProxy {
 			if(pdMeta.DynamicClasses) {
 				string dotNetClass;
 				if(pdMeta.getDotNetClassForJanusClass(pIPDObject.getId(), out dotNetClass)) {
-					Assembly userAssemlby=pdMeta.UserAssembly;
-					Type type=userAssemlby.GetType(dotNetClass);
+					Assembly userAssembly=pdMeta.UserAssembly;
+					Type type=userAssembly.GetType(dotNetClass);
 					if( type==null || !type.IsSubclassOf( typeof(PDObject))) {
 						return new PDObject(pIPDObject);
 					}
 
 					PropertyInfo pInfo=type.GetProperty("IPDObject", typeof(IPDObject));
 
-					PDObject pUserPDObject=userAssemlby.CreateInstance(dotNetClass) as PDObject;
+					PDObject pUserPDObject=userAssembly.CreateInstance(dotNetClass) as PDObject;
 					pInfo.SetValue(pUserPDObject, pIPDObject, null);
 					return pUserPDObject;
 				}
