@@ -245,8 +245,7 @@ namespace de.talviza.gui.dataGrid {
 				{
 					if (control is HScrollBar)
 					{
-						HScrollBar hb = control as HScrollBar;
-						return hb.Value;
+						return ((HScrollBar)control).Value;
 					}
 				}
 				return 0;
@@ -320,9 +319,9 @@ namespace de.talviza.gui.dataGrid {
 			Update();
 		}
 
-		private void handleTimerElapsed(object myObject, EventArgs myEventArgs)
+		private void handleTimerElapsed(object sender, EventArgs e)
 		{
-			log.Debug("L1: JanusDataGrid.handleTimerElapsed(" + myObject + ")");
+			log.Debug("L1: JanusDataGrid.handleTimerElapsed(" + sender + ")");
 
 			// #2003-06-27# manually invoke the vertScrollBarScrolled event which takes
 			// care for updating the data!

@@ -124,16 +124,15 @@ namespace de.talviza.gui.dataGrid
 				if(columnIndex >= dataRow.ItemArray.Length) {
 					return;
 				}
-				int iCol = columnIndex;
 
 				// Test auf NullData
-				if(dataRow[iCol] == System.DBNull.Value) {
-					dataRowValues.setValueNotSet(iCol);
+				if(dataRow[columnIndex] == System.DBNull.Value) {
+					dataRowValues.setValueNotSet(columnIndex);
 				}
 				else {
 					// NullData-Test nicht erfüllt
 					IJanusGridColumnInfo colInfo = 
-						janusGridInfo.getColumnInfo(iCol);
+						janusGridInfo.getColumnInfo(columnIndex);
                     switch (colInfo.getColumnType())
                     {
 
@@ -145,18 +144,18 @@ namespace de.talviza.gui.dataGrid
                             break;
                         case JanusGridColumnType.Boolean:
 
-                            dataRowValues.setBooleanValue(iCol, (bool)dataRow[iCol]);
+                            dataRowValues.setBooleanValue(columnIndex, (bool)dataRow[columnIndex]);
 
                             break;
 
                         case JanusGridColumnType.Integer:
                             JanusGridTextBoxColumn.Data integerData =
-    dataRow[iCol] as JanusGridTextBoxColumn.Data;
+    dataRow[columnIndex] as JanusGridTextBoxColumn.Data;
                             // An overwriteable cell that the user has not overwritten is reported
                             // as not set, so the inherited value is not stored as the row's own.
                             if (colInfo.isColumnOverwriteable() && integerData.Overwritten == false)
                             {
-                                dataRowValues.setValueNotSet(iCol);
+                                dataRowValues.setValueNotSet(columnIndex);
                             }
                             else
                             {
@@ -165,7 +164,7 @@ namespace de.talviza.gui.dataGrid
                                 // not set instead of raising an error.
                                 if (integerData.Text == "")
                                 {
-                                    dataRowValues.setValueNotSet(iCol);
+                                    dataRowValues.setValueNotSet(columnIndex);
                                 }
                                 else
                                 {
@@ -174,11 +173,11 @@ namespace de.talviza.gui.dataGrid
                                     try
                                     {
                                         i = int.Parse(integerData.Text);
-                                        dataRowValues.setIntegerValue(iCol, i);
+                                        dataRowValues.setIntegerValue(columnIndex, i);
                                     }
                                     catch (Exception)
                                     {
-                                        dataRowValues.setValueNotSet(iCol);
+                                        dataRowValues.setValueNotSet(columnIndex);
 
                                     }
                                 }
@@ -187,73 +186,73 @@ namespace de.talviza.gui.dataGrid
 
                         case JanusGridColumnType.String:
                             JanusGridTextBoxColumn.Data stringData =
-    dataRow[iCol] as JanusGridTextBoxColumn.Data;
+    dataRow[columnIndex] as JanusGridTextBoxColumn.Data;
                             // String and Double columns report an empty string, not "not set",
                             // when the value is not overwritten.
                             if (colInfo.isColumnOverwriteable() && stringData.Overwritten == false)
                             {
-                                dataRowValues.setStringValue(iCol, "");
+                                dataRowValues.setStringValue(columnIndex, "");
                             }
                             else
                             {
-                                dataRowValues.setStringValue(iCol, stringData.Text);
+                                dataRowValues.setStringValue(columnIndex, stringData.Text);
                             }
                             break;
 
                         case JanusGridColumnType.Double:
 
                             JanusGridTextBoxColumn.Data doubleData =
-    dataRow[iCol] as JanusGridTextBoxColumn.Data;
+    dataRow[columnIndex] as JanusGridTextBoxColumn.Data;
                             if (colInfo.isColumnOverwriteable() && doubleData.Overwritten == false)
                             {
-                                dataRowValues.setDoubleValue(iCol, "");
+                                dataRowValues.setDoubleValue(columnIndex, "");
                             }
                             else
                             {
-                                dataRowValues.setDoubleValue(iCol, doubleData.Text);
+                                dataRowValues.setDoubleValue(columnIndex, doubleData.Text);
                             }
                             break;
 
                         case JanusGridColumnType.Date:
-                            DateTime date = (DateTime)dataRow[iCol];
-                            dataRowValues.setDateValue(iCol, date.Year, date.Month, date.Day);
+                            DateTime date = (DateTime)dataRow[columnIndex];
+                            dataRowValues.setDateValue(columnIndex, date.Year, date.Month, date.Day);
                             break;
 
                         case JanusGridColumnType.Time:
-                            DateTime time = (DateTime)dataRow[iCol];
-                            dataRowValues.setTimeValue(iCol, time.Hour, time.Minute, time.Second, time.Millisecond);
+                            DateTime time = (DateTime)dataRow[columnIndex];
+                            dataRowValues.setTimeValue(columnIndex, time.Hour, time.Minute, time.Second, time.Millisecond);
                             break;
 
                         case JanusGridColumnType.Timestamp:
-                            DateTime timestamp = (DateTime)dataRow[iCol];
-                            dataRowValues.setDateValue(iCol, timestamp.Year, timestamp.Month, timestamp.Day);
-                            dataRowValues.setTimeValue(iCol,
+                            DateTime timestamp = (DateTime)dataRow[columnIndex];
+                            dataRowValues.setDateValue(columnIndex, timestamp.Year, timestamp.Month, timestamp.Day);
+                            dataRowValues.setTimeValue(columnIndex,
                                 timestamp.Hour, timestamp.Minute, timestamp.Second, timestamp.Millisecond);
                             break;
 
 						case JanusGridColumnType.Currency:
-							JanusGridCurrencyColumn.CurrencyData currencyData = (JanusGridCurrencyColumn.CurrencyData)dataRow[iCol];
+							JanusGridCurrencyColumn.CurrencyData currencyData = (JanusGridCurrencyColumn.CurrencyData)dataRow[columnIndex];
 							// For an invalid amount only the currency name is sent; the amount is
 							// left out.
 							if(currencyData.ValueInvalid) {
-								dataRowValues.setCurrencyName(iCol, currencyData.CurrencyName);
+								dataRowValues.setCurrencyName(columnIndex, currencyData.CurrencyName);
 							}
 							else {
 								if(colInfo.isColumnOverwriteable() && currencyData.Overwritten == false) {
-									dataRowValues.setCurrencyValue(iCol, "", currencyData.CurrencyName);
+									dataRowValues.setCurrencyValue(columnIndex, "", currencyData.CurrencyName);
 								}
 								else {
-									dataRowValues.setCurrencyValue(iCol, currencyData.CurrencyValue, currencyData.CurrencyName);
+									dataRowValues.setCurrencyValue(columnIndex, currencyData.CurrencyValue, currencyData.CurrencyName);
 								}
 							}
 							break;
 
                         case JanusGridColumnType.Enumeration_Fixed:
-                            dataRowValues.setStringValue(iCol, (string)dataRow[iCol]);
+                            dataRowValues.setStringValue(columnIndex, (string)dataRow[columnIndex]);
                             break;
 
                         case JanusGridColumnType.Enumeration_Extensible:
-                            dataRowValues.setStringValue(iCol, (string)dataRow[iCol]);
+                            dataRowValues.setStringValue(columnIndex, (string)dataRow[columnIndex]);
                             break;
                     }
 
@@ -606,8 +605,7 @@ namespace de.talviza.gui.dataGrid
 			}
 			
 			if(invalidRowValueRowsIds.Count > 0) {
-				int invalidRowIndex = (int)invalidRowValueRowsIds[0];
-				iInvalidRow = invalidRowIndex;
+				iInvalidRow = (int)invalidRowValueRowsIds[0];
 				return false;
 			}
 			else {
@@ -1386,11 +1384,11 @@ namespace de.talviza.gui.dataGrid
 				}
 
 				// get index of the row important which got changed
-				for(int did = 0; did < janusGrid.dataTable.Rows.Count; did++) {
-					if(janusGrid.dataTable.Rows[did] == e.Row) {
-						IJanusGridDataRow dataRowData = janusGrid.janusGridData.getJanusGridDataRow(did);
+				for(int rowIndex = 0; rowIndex < janusGrid.dataTable.Rows.Count; rowIndex++) {
+					if(janusGrid.dataTable.Rows[rowIndex] == e.Row) {
+						IJanusGridDataRow dataRowData = janusGrid.janusGridData.getJanusGridDataRow(rowIndex);
 						if(dataRowData != null) {
-							janusGrid.updateGridDataRow(e.Row, (uint)did, dataRowData, true);
+							janusGrid.updateGridDataRow(e.Row, (uint)rowIndex, dataRowData, true);
 						}
 						break;
 					}

@@ -189,7 +189,7 @@ namespace de.talviza.gui.dataGrid {
 
 
                 overwriteButton = new controls.FlatButton(true);
-                overwriteButton.Size = new System.Drawing.Size(20, 20);
+                overwriteButton.Size = new System.Drawing.Size(BUTTON_SIZE, BUTTON_SIZE);
                 overwriteButton.Click += new System.EventHandler(this.handleOverwriteButtonClick);
                 overwriteButton.Image = imageOverwrite;
                 overwriteButton.Visible = false;

@@ -47,7 +47,7 @@ namespace de.talviza.gui.dataGrid
             if (showNewEditButton)
             {
                 this.newEditButton = new FlatButton(false);
-                this.newEditButton.Size = new Size(20, 20);
+                this.newEditButton.Size = new Size(BUTTON_SIZE, BUTTON_SIZE);
                 this.newEditButton.Click += new System.EventHandler(handleNewEditButtonClick);
                 this.newEditButton.Image = this.imageNew;
                 this.newEditButton.Visible = false;
@@ -57,7 +57,7 @@ namespace de.talviza.gui.dataGrid
             if (showDeleteButton)
             {
                 this.deleteButton = new FlatButton(false);
-                this.deleteButton.Size = new Size(20, 20);
+                this.deleteButton.Size = new Size(BUTTON_SIZE, BUTTON_SIZE);
                 this.deleteButton.Click += new System.EventHandler(handleDeleteButtonClick);
                 this.deleteButton.Image = this.imageDelete;
                 this.deleteButton.Visible = false;

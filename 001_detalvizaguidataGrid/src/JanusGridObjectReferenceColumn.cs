@@ -46,7 +46,7 @@ namespace de.talviza.gui.dataGrid
             if (showNewEditButton)
             {
                 this.newEditButton = new FlatButton(false);
-                this.newEditButton.Size = new Size(20, 20);
+                this.newEditButton.Size = new Size(BUTTON_SIZE, BUTTON_SIZE);
                 this.newEditButton.Click += new System.EventHandler(handleNewEditButtonClick);
                 this.newEditButton.Image = this.imageNew;
                 this.newEditButton.Visible = false;
@@ -56,7 +56,7 @@ namespace de.talviza.gui.dataGrid
             if (showSelectButton)
             {
                 this.selectButton = new FlatButton(false);
-                this.selectButton.Size = new Size(20, 20);
+                this.selectButton.Size = new Size(BUTTON_SIZE, BUTTON_SIZE);
                 this.selectButton.Click += new System.EventHandler(handleSelectButtonButtonClick);
                 this.selectButton.Image = this.imageSelect;
                 this.selectButton.Visible = false;
@@ -66,7 +66,7 @@ namespace de.talviza.gui.dataGrid
             if (showDisconnectButton)
             {
                 this.disconnectButton = new FlatButton(false);
-                this.disconnectButton.Size = new Size(20, 20);
+                this.disconnectButton.Size = new Size(BUTTON_SIZE, BUTTON_SIZE);
                 this.disconnectButton.Click += new System.EventHandler(handleDisconnectButtonButtonClick);
                 this.disconnectButton.Image = this.imageDisconnect;
                 this.disconnectButton.Visible = false;
@@ -77,7 +77,7 @@ namespace de.talviza.gui.dataGrid
             if (showDeleteButton)
             {
                 this.deleteButton = new FlatButton(false);
-                this.deleteButton.Size = new Size(20, 20);
+                this.deleteButton.Size = new Size(BUTTON_SIZE, BUTTON_SIZE);
                 this.deleteButton.Click += new System.EventHandler(handleDeleteButtonButtonClick);
                 this.deleteButton.Image = this.imageDelete;
                 this.deleteButton.Visible = false;

@@ -104,7 +104,7 @@ namespace de.talviza.gui.dataGrid
                 catch (Exception) { }
 
                 this.overwriteButton = new FlatButton(true);
-                this.overwriteButton.Size = new Size(20, 20);
+                this.overwriteButton.Size = new Size(BUTTON_SIZE, BUTTON_SIZE);
                 this.overwriteButton.Click += new System.EventHandler(handleOverwriteButtonClick);
                 this.overwriteButton.Image = this.imageOverwrite;
                 this.overwriteButton.Visible = false;
