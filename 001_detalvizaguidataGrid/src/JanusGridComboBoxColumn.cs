@@ -68,7 +68,7 @@ namespace de.talviza.gui.dataGrid
             ColumnComboBox.BindingContext = new BindingContext();
             // Only an editable column lets the user type text that is not in the list.
             ColumnComboBox.DropDownStyle = (editable ? ComboBoxStyle.DropDown : ComboBoxStyle.DropDownList);
-            ColumnComboBox.Leave += new EventHandler(leaveComboBox); ;
+            ColumnComboBox.Leave += new EventHandler(leaveComboBox);
             ColumnComboBox.SelectionChangeCommitted += new EventHandler(ComboStartEditing);
         }
 
@@ -157,11 +157,11 @@ namespace de.talviza.gui.dataGrid
             ColumnComboBox.Parent = this.TextBox.Parent;
 
             // set new location
-            Point ComboPoint = this.TextBox.Location;
+            Point comboPoint = this.TextBox.Location;
             // Shifts the box 2 pixels up and left to cover the text box border.
-            ComboPoint.X -= 2;
-            ComboPoint.Y -= 2;
-            ColumnComboBox.Location = ComboPoint;
+            comboPoint.X -= 2;
+            comboPoint.Y -= 2;
+            ColumnComboBox.Location = comboPoint;
             ColumnComboBox.Size = new Size(this.TextBox.Size.Width + 2, this.TextBox.Size.Height);
 
             // set visible

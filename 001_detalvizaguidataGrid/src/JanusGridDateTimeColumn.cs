@@ -142,8 +142,7 @@ namespace de.talviza.gui.dataGrid {
             object val = base.GetColumnValueAtRow(source, rowNum);
             // Every non-DateTime value, including DBNull, reads as an empty string.
             if (val is DateTime) {
-                DateTime dateTime = (DateTime)val;
-                return dateTime.ToString(FormatString);
+                return ((DateTime)val).ToString(FormatString);
             }
             return "";
         }
