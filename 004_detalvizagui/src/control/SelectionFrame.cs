@@ -688,18 +688,18 @@ namespace de.talviza.gui.control
 				// calculate new size depending on resize mode
 				if(keepAspectRatio)
 				{
-					int h = (int)(r.Height * aspectRatio + 0.5);
-					int w = (int)(r.Width / aspectRatio + 0.5);
+					int widthFromHeight = (int)(r.Height * aspectRatio + 0.5);
+					int heightFromWidth = (int)(r.Width / aspectRatio + 0.5);
 
 					// modify rectangle
-					if(h > r.Width)
+					if(widthFromHeight > r.Width)
 					{
-						r.Width = h;
+						r.Width = widthFromHeight;
 						r.Height = (int)(r.Width / aspectRatio + 0.5);
 					}
 					else
 					{
-						r.Height = w;
+						r.Height = heightFromWidth;
 						r.Width = (int)(r.Height * aspectRatio + 0.5);
 					}
 
