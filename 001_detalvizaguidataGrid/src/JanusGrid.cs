@@ -464,10 +464,10 @@ namespace de.talviza.gui.dataGrid
 
 
 		/// <summary>
-		/// Turns a width in characters into pixels using the average width of the 52 Latin letters
-		/// in the grid font. The Graphics object is created on every call and disposed.
+		/// The average width of the 52 Latin letters in the grid font. The Graphics object is
+		/// created on every call and disposed.
 		/// </summary>
-		private int convertCharWidthToPixel(int width)
+		private float averageCharWidth()
 		{
 			// calculate the width of one character in the DataGrid using the current font type
 			// and size
@@ -475,9 +475,16 @@ namespace de.talviza.gui.dataGrid
 			float avgCharWidth = gDataGrid.MeasureString(
 				"abcdefghijklmnopqrstunvxyzABCDEFGHIJKLMNOPQRSTUVWXYZ", this.dataGrid.Font).Width / 52; 
 			gDataGrid.Dispose();
+			return avgCharWidth;
+		}
 
+		/// <summary>
+		/// Turns a width in characters into pixels using averageCharWidth.
+		/// </summary>
+		private int convertCharWidthToPixel(int width)
+		{
 			// calculate the new width
-			return (int)(width * avgCharWidth);
+			return (int)(width * averageCharWidth());
 		}
 
 
@@ -1105,15 +1112,9 @@ namespace de.talviza.gui.dataGrid
 			DataGridColumnStyle colStyle = iCol >= 0 && iCol < dataTable.Columns.Count ? colStyles[dataTable.Columns[iCol].ColumnName] : null;
 			if(colStyle != null) {
 
-				// calculate the width of one character in the DataGrid using the current font type
-				// and size
-				Graphics gDataGrid = Graphics.FromHwnd(this.dataGrid.Handle);
-				float avgCharWidth = gDataGrid.MeasureString(
-					"abcdefghijklmnopqrstunvxyzABCDEFGHIJKLMNOPQRSTUVWXYZ", this.dataGrid.Font).Width / 52; 
-				gDataGrid.Dispose();
 				// Divides by the same average character width as convertCharWidthToPixel, so the
 				// two conversions match.
-				return (int)(colStyle.Width / avgCharWidth);
+				return (int)(colStyle.Width / averageCharWidth());
 			}
 			return 0;
 		}
